@@ -1,0 +1,43 @@
+using System;
+
+using System.Runtime.InteropServices;
+
+
+namespace TangramCLR
+{
+    /// <summary>
+    /// Keeps the native frame pointer as given. Dispose releases nothing, so the frame must stay
+    /// valid while this wrapper uses it.
+    /// </summary>
+    public class TangramFrame : IDisposable
+    {
+			///////////////////////////////
+		//	Property
+		
+        unsafe protected ITangramFrame* m_pTangramFrame;
+
+		
+		
+		////////////////////////////////
+      
+
+        unsafe public TangramFrame(ITangramFrame* pFrame)
+        {
+            m_pTangramFrame = pFrame;
+        }
+	
+        
+        /// <summary>
+        /// IDisposable
+        /// </summary>
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool e)
+        {
+        }
+        public void Dispose()
+        {
+            this.Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+    }
+}

@@ -1,0 +1,53 @@
+using System;
+using System.Collections;
+using System.Runtime.InteropServices;
+
+namespace TangramCLR
+{
+    public partial class TangramNodeCollection : IEnumerable, IDisposable
+    {
+        /// <summary>
+        /// Native collection pointer, assigned through SetNewNodeCollection.
+        /// </summary>
+        unsafe private ITangramNodeCollection* m_pNodeCollection;
+        public unsafe TangramNodeCollection(ITangramNodeCollection* pNodes)
+        {
+            SetNewNodeCollection(pNodes);
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+
+        }
+    }
+
+   
+    /// <summary>
+    /// Wraps a native node pointer. Disposing only sets the pointer to null and calls nothing on
+    /// the native object, so the native node's lifetime is managed elsewhere.
+    /// </summary>
+    public class TangramNode:IDisposable
+    {
+        unsafe private ITangramNode* m_pTangramNode;
+        private TangramNodeCollection m_pChildNodes;
+        private TangramNodeCollection m_pExternalNodes;
+
+        protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool e)
+        {
+            if (e == true)
+            {
+                if (this.m_pTangramNode != null)
+                {
+                    this.m_pTangramNode = null;
+                }
+            }
+        }
+        public void Dispose()
+        {
+            this.Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+}
