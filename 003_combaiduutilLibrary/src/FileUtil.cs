@@ -186,6 +186,9 @@ namespace com.baidu.utilLibrary
                     FileStream fs = new FileStream(objPath, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write);
                     if ((directoryInfo.Attributes & FileAttributes.ReadOnly) == 0)
                     {
+                        // The stream must be closed before File.Copy and File.Delete, or both fail
+                        // on the open handle.
+                        fs.Close();
                         if (File.Exists(objPath + ".delete"))
                         {
                             File.Delete(objPath + ".delete");
@@ -193,9 +196,6 @@ namespace com.baidu.utilLibrary
                         // The ".delete" backup is made before the original is removed, so
                         // RecoveryFile can put it back.
                         File.Copy(objPath, objPath + ".delete");
-                        // The stream must be closed before File.Delete, or the delete fails on the
-                        // open handle.
-                        fs.Close();
                         File.Delete(objPath);
                         return true;
                     }

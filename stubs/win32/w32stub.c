@@ -1,0 +1,38 @@
+/* Stand-in for the Win32 entry points the code imports (user32, kernel32, gdi32), which do not exist on
+   Linux: each call is forwarded to a handler the host registers, or answers 0. Built by the build (gcc). */
+#include <stdint.h>
+#include <stdio.h>
+typedef intptr_t IP;
+/* managed callbacks registered at startup */
+typedef IP (*cb_send_t)(IP hwnd, uint32_t msg, IP w, IP l);
+typedef IP (*cb_hwnd_t)(IP hwnd);
+typedef int (*cb_rel_t)(IP hwnd, IP hdc);
+static cb_send_t g_send, g_post;
+static cb_hwnd_t g_getdc, g_getwindowdc, g_getparent;
+static cb_rel_t  g_releasedc;
+static uint32_t g_lasterr;
+
+void w32stub_register(cb_send_t send, cb_send_t post, cb_hwnd_t getdc, cb_hwnd_t getwindowdc,
+                      cb_rel_t releasedc, cb_hwnd_t getparent) {
+  g_send = send; g_post = post; g_getdc = getdc; g_getwindowdc = getwindowdc;
+  g_releasedc = releasedc; g_getparent = getparent;
+}
+const char* w32stub_whoami(void) { return "w32stub"; }
+
+/* user32 */
+IP  GetParent(IP h)                 { return g_getparent ? g_getparent(h) : 0; }
+IP  SendMessageW(IP h, uint32_t m, IP w, IP l) { return g_send ? g_send(h, m, w, l) : 0; }
+int PostMessageW(IP h, uint32_t m, IP w, IP l) { return g_post ? (int)g_post(h, m, w, l) : 0; }
+IP  GetAncestor(IP h, uint32_t flags) { return 0; }
+int32_t SetWindowLongW(IP h, int idx, int32_t v) { return 0; }
+int InvalidateRect(IP h, void* rect, int erase) { return 1; }
+int IsWindow(IP h)                  { return h != 0; }
+IP  SetParent(IP child, IP parent)  { return 0; }
+IP  GetWindowDC(IP h)               { return g_getwindowdc ? g_getwindowdc(h) : 0; }
+IP  GetDC(IP h)                     { return g_getdc ? g_getdc(h) : 0; }
+int ReleaseDC(IP h, IP hdc)         { return g_releasedc ? g_releasedc(h, hdc) : 0; }
+/* kernel32 */
+uint32_t GetLastError(void)         { return g_lasterr; }
+int CloseHandle(IP h)               { return 1; }
+/* gdi32 */
+uint32_t SetPixel(IP hdc, int x, int y, uint32_t color) { return 0x00C0FFEE; }
