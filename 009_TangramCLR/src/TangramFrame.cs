@@ -25,6 +25,15 @@ namespace TangramCLR
         {
             m_pTangramFrame = pFrame;
         }
+
+        /// <summary>
+        /// Attaches the frame to its host window, or detaches it.
+        /// </summary>
+        unsafe public void Attach(bool bAttach)
+        {
+            if (m_pTangramFrame != null)
+                m_pTangramFrame->bAttached = bAttach ? 1 : 0;
+        }
 	
         
         /// <summary>

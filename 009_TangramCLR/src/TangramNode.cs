@@ -34,6 +34,24 @@ namespace TangramCLR
         private TangramNodeCollection m_pChildNodes;
         private TangramNodeCollection m_pExternalNodes;
 
+        public unsafe TangramNode(ITangramNode* pNode)
+        {
+            m_pTangramNode = pNode;
+        }
+
+        /// <summary>
+        /// An attribute of the node's XML element; empty when the node or the attribute is missing.
+        /// </summary>
+        public unsafe string get_Attribute(string strName)
+        {
+            if (m_pTangramNode == null || m_pTangramNode->pszXml == null)
+                return "";
+            System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+            doc.LoadXml(new string(m_pTangramNode->pszXml));
+            System.Xml.XmlAttribute attr = doc.DocumentElement.Attributes[strName];
+            return attr == null ? "" : attr.Value;
+        }
+
         protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool e)
         {
             if (e == true)

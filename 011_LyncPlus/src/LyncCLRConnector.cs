@@ -42,7 +42,7 @@ namespace LyncPlus
         public LyncLocalHistoryCtrl m_pLyncPlusMainHistoryCtrl;
 
         private string m_strLyncPlusCWSXML;
-        private string m_strConfigXML;
+        private static string m_strConfigXML;
 
         /// <summary>
         /// Both the selected tree node and the endpoint list are static, so the last value set by

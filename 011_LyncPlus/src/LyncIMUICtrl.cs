@@ -14,11 +14,15 @@ public class LyncIMUICtrl : UserControl
     private LyncplusConversationCtrl m_pHostLyncplusIMCtrl;
     private TangramNode m_pHostNode;
 
+    public LyncIMUICtrl()
+    {
+        InitializeComponent();
+    }
+
     /// <summary>
     /// The indexer is read-only and forwards to the host conversation control. It returns an empty
     /// string when no host is set.
     /// </summary>
-    [IndexerName("UsersData")]
     public string this[string strKey]
     {
         get {
@@ -27,6 +31,39 @@ public class LyncIMUICtrl : UserControl
             else
                 return "";
         }
+    }
+
+    public string get_UsersData(string strKey)
+    {
+        return this[strKey];
+    }
+
+    /// <summary>
+    /// Shows a line of HTML in the conversation window this control sits in (message 0x4479 to the
+    /// root window; wParam is the background colour as 0x00BBGGRR, lParam the UTF-16 text).
+    /// </summary>
+    public void WriteInfo(string strHtml, int r, int g, int b)
+    {
+        IntPtr pHtml = Marshal.StringToHGlobalUni(strHtml);
+        try
+        {
+            Module1.SendMessageW(Module1.GetAncestor((int)Handle, 2), 0x4479, (IntPtr)(r | (g << 8) | (b << 16)), pHtml);
+        }
+        finally
+        {
+            Marshal.FreeHGlobal(pHtml);
+        }
+    }
+
+    protected override void WndProc(ref Message m)
+    {
+        if (m.Msg == 0x4475)
+        {
+            // As in LyncMainUICtrl: the shared payload is read once, then cleared.
+            AsynNotify(LyncCLRConnector.XmlData);
+            LyncCLRConnector.XmlData = "";
+        }
+        base.WndProc(ref m);
     }
 
     public unsafe string ContactInfo
@@ -120,6 +157,19 @@ public class LyncIMUICtrl : UserControl
     {
         // CreatingNode is read during Load, so HostNode stays null until the control has loaded.
         m_pHostNode = TangramManager.GetTangramManager().CreatingNode;
+        // The conversation control of the same window holds the conversation's user data.
+        m_pHostLyncplusIMCtrl = FindConversationCtrl(TopLevelControl ?? this);
+    }
+
+    private static LyncplusConversationCtrl FindConversationCtrl(Control parent)
+    {
+        foreach (Control child in parent.Controls)
+        {
+            LyncplusConversationCtrl found = child as LyncplusConversationCtrl ?? FindConversationCtrl(child);
+            if (found != null)
+                return found;
+        }
+        return null;
     }
    #endregion
   }

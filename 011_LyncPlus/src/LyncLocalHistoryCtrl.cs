@@ -104,6 +104,11 @@ public TangramNode HostNode{
     }
 
 
+       private void LyncLocalHistoryCtrl_Load(object sender, EventArgs e)
+       {
+           m_pHostNode = TangramManager.GetTangramManager().CreatingNode;
+       }
+
        private void LyncLocalHistoryCtrl_Created(object sender, EventArgs e)
        {
        }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Runtime.CompilerServices;
+using TangramCLR;
 
 
 using Microsoft.Lync.Model;
@@ -26,6 +27,12 @@ public partial class LyncplusConversationCtrl : System.Windows.Forms.UserControl
 
     private Conversation m_pHostConversation;
     private LyncLocalHistoryCtrl m_pHostLocalHistoryCtrl;
+
+    public LyncplusConversationCtrl()
+    {
+        m_pLyncPlusInfoDictionary = new Dictionary<string,string>();
+        InitializeComponent();
+    }
 
     [IndexerName("UsersData")]
     public string this[string strKey]
@@ -94,6 +101,13 @@ public partial class LyncplusConversationCtrl : System.Windows.Forms.UserControl
          // 0x0111 is WM_COMMAND. The command id goes in wParam, and the call blocks until the
          // conversation window has handled it.
          Module1.SendMessageW((int)hWnd.ToInt64(), 0x0111, 16002, 0);
+     }
+
+    private void ScreenClipButton_Click (object sender, System.EventArgs e)
+     {
+         IntPtr hWnd = ConversationWin.Handle;
+         // WM_COMMAND with the client's screen clip command, as the picture button does.
+         Module1.SendMessageW((int)hWnd.ToInt64(), 0x0111, 16001, 0);
      }
 
     /// <summary>
