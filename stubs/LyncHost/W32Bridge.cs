@@ -1,0 +1,97 @@
+// Stand-in host: the managed side of stubs/win32 (registered once at start). Window messages reach
+// the controls' own WndProc; window DCs come from Mono's Graphics.FromHwnd.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+
+namespace LyncHost
+{
+    public static class W32Bridge
+    {
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate IntPtr SendFn(IntPtr h, uint m, IntPtr w, IntPtr l);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate IntPtr HwndFn(IntPtr h);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate int RelFn(IntPtr h, IntPtr dc);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate IntPtr AncFn(IntPtr h, uint flags);
+        [DllImport("w32stub")] static extern void w32stub_register(IntPtr send, IntPtr post, IntPtr getdc, IntPtr getwindowdc, IntPtr rel, IntPtr getparent, IntPtr getancestor);
+        [DllImport("w32stub")] static extern IntPtr w32stub_lowmem(UIntPtr size);
+
+        // kept alive for the life of the process
+        static readonly SendFn s_send = OnSend, s_post = OnPost;
+        static readonly HwndFn s_getdc = OnGetDC, s_parent = OnGetParent;
+        static readonly RelFn s_rel = OnReleaseDC;
+        static readonly AncFn s_ancestor = OnGetAncestor;
+        static readonly Dictionary<IntPtr, Graphics> s_dcs = new Dictionary<IntPtr, Graphics>();
+        static readonly MethodInfo s_wndProc = typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
+        static bool s_registered;
+
+        public static void Init()
+        {
+            if (s_registered) return;
+            s_registered = true;
+            w32stub_register(Marshal.GetFunctionPointerForDelegate(s_send), Marshal.GetFunctionPointerForDelegate(s_post),
+                Marshal.GetFunctionPointerForDelegate(s_getdc), Marshal.GetFunctionPointerForDelegate(s_getdc),
+                Marshal.GetFunctionPointerForDelegate(s_rel), Marshal.GetFunctionPointerForDelegate(s_parent),
+                Marshal.GetFunctionPointerForDelegate(s_ancestor));
+        }
+
+        /// A UTF-16 copy of text below 2 GB, so code that reads the address back as an int finds it.
+        public static IntPtr LowString(string text)
+        {
+            IntPtr p = w32stub_lowmem((UIntPtr)(uint)((text.Length + 1) * 2));
+            Marshal.Copy((text + "\0").ToCharArray(), 0, p, text.Length + 1);
+            return p;
+        }
+
+        /// Window DCs handed out and not yet released.
+        public static int OpenDCs { get { return s_dcs.Count; } }
+
+        static IntPtr Dispatch(Control c, IntPtr h, uint msg, IntPtr w, IntPtr l)
+        {
+            object[] args = { Message.Create(h, (int)msg, w, l) };
+            s_wndProc.Invoke(c, args);
+            return ((Message)args[0]).Result;
+        }
+        static IntPtr OnSend(IntPtr h, uint msg, IntPtr w, IntPtr l)
+        {
+            Control c = Control.FromHandle(h);
+            return c == null ? IntPtr.Zero : Dispatch(c, h, msg, w, l);
+        }
+        static IntPtr OnPost(IntPtr h, uint msg, IntPtr w, IntPtr l)
+        {
+            Control c = Control.FromHandle(h);
+            if (c == null) return IntPtr.Zero;
+            c.BeginInvoke((Action)(() => Dispatch(c, h, msg, w, l)));
+            return (IntPtr)1;
+        }
+        static IntPtr OnGetParent(IntPtr h)
+        {
+            Control c = Control.FromHandle(h);
+            return c == null || c.Parent == null ? IntPtr.Zero : c.Parent.Handle;
+        }
+        static IntPtr OnGetAncestor(IntPtr h, uint flags)
+        {
+            Control c = Control.FromHandle(h);
+            Control top = c == null ? null : c.TopLevelControl;
+            return top == null ? IntPtr.Zero : top.Handle;
+        }
+        static IntPtr OnGetDC(IntPtr h)
+        {
+            Graphics g = Graphics.FromHwnd(h);
+            IntPtr hdc = g.GetHdc();
+            s_dcs[hdc] = g;
+            return hdc;
+        }
+        static int OnReleaseDC(IntPtr h, IntPtr hdc)
+        {
+            Graphics g;
+            if (!s_dcs.TryGetValue(hdc, out g)) return 0;
+            s_dcs.Remove(hdc);
+            g.ReleaseHdc(hdc);
+            g.Dispose();
+            return 1;
+        }
+    }
+}
