@@ -8,6 +8,12 @@ namespace LyncPlus.Tests
     {
         public const string Server = "http://127.0.0.1";
 
+        /// The checkout (the test assembly runs from tests/bin/Debug).
+        public static string RepoRoot
+        {
+            get { return Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../..")); }
+        }
+
         public static string NewDir()
         {
             string dir = Path.Combine(Path.GetTempPath(), "lyncplus-tests", Guid.NewGuid().ToString("N"));

@@ -20,7 +20,7 @@ using System.Windows.Forms;
 using System.Xml;
 using LyncPlus;
 using Microsoft.Lync.Model;
-using LyncplusProxy.Exchange2007;
+using LyncplusProxy.EWSServices;
 using LyncplusProxy.SmsSend;
 using LyncPlusSkin;
 using String = System.String;
@@ -450,6 +450,22 @@ namespace LyncplusProxy
             {
                 OfflineMssageFailedNotify(serviceUrl, msgform, msgto, message, suboject, recivetime, msgformName, hWnd);
                 return -1;
+            }
+        }
+        /// <summary>
+        /// Tells the conversation window hWnd that the offline message was not sent: a line for the
+        /// window as WriteInfo shows one (message 0x4479, white background).
+        /// </summary>
+        private void OfflineMssageFailedNotify(string serviceUrl, string msgform, string msgto, string message, string suboject, DateTime recivetime, string msgformName, IntPtr hWnd)
+        {
+            IntPtr pHtml = Marshal.StringToHGlobalUni("<div><font size='2' color='red'>离线消息发送失败: " + msgto + " " + recivetime.ToString("yyyy-MM-dd HH:mm:ss") + "</font></div>");
+            try
+            {
+                TangramCLR.Module1.SendMessageW(unchecked((int)hWnd.ToInt64()), 0x4479, (IntPtr)0xFFFFFF, pHtml);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(pHtml);
             }
         }
         private void CallBackForSendOffLine(IAsyncResult ar)
@@ -1017,7 +1033,7 @@ namespace LyncplusProxy
                 {
                     String strCount = @" select count(*) from IMHISTORYRECORD";
                     int Count = int.Parse(DBHelper.GetDataSet(strCount).Rows[0][0].ToString());
-                    int OrgCount = int.Parse(DBHelper.GetDataSet(strCount).Rows[0][0].ToString()); ;
+                    int OrgCount = int.Parse(DBHelper.GetDataSet(" select count(*) from " + StrTableName).Rows[0][0].ToString());
 
                     if (Count == OrgCount)
                     {

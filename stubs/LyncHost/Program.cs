@@ -9,6 +9,9 @@ using System.Windows.Forms;
 using LyncPlus;
 using Microsoft.Lync.Model;
 using TangramCLR;
+using LyncplusProxy;
+using Microsoft.Lync.Model;
+using System.Collections.Generic;
 
 namespace LyncHost
 {
@@ -25,7 +28,7 @@ namespace LyncHost
             NativeHost.Start(Path.Combine(AppDir, "communicator.exe.tangram"), user, displayName, dataFolder);
             Main = new MainWindow();
             Main.Show();
-            Main.Toolbar = NativeHost.Create<LyncCLRConnector>(Main, DockStyle.Top);
+            Main.Toolbar = NativeHost.Create<ProxyCtrl>(Main, DockStyle.Top);
             Main.Toolbar.m_pOuterHostFrame = NativeHost.NewFrame(out OuterFrame);
             Main.OrgPage = Main.AddPage<LyncPlusOrgCtrl>("组织机构");
             Conv = new ConversationWindow();
@@ -85,6 +88,46 @@ namespace LyncHost
                     Pump(300);
                     NativeHost.Print("conversation window open=" + (Conv.Visible && !Conv.IsDisposed));
                     break;
+                case "notify":     // notify <count> <0 offline messages|1 unread mail>
+                    Main.Toolbar.OnNotifyInfoMsg(int.Parse(args[0]), int.Parse(args[1]));
+                    PrintToolbar();
+                    break;
+                case "toolbar":    // toolbar Msg|Email|PSW: clicks a toolbar button
+                    ToolbarStrip().Items["toolStrip" + arg + "Button"].PerformClick();
+                    break;
+                case "notice":     // notice <subject>|<information>|<link>|<ms>|<sender>|<dept>|<time>
+                    string[] n = arg.Split('|');
+                    Main.Toolbar.OnShowNotifyInfoMsg(n[0], n[1], n[2], int.Parse(n[3]), n[4], n[5], n[6]);
+                    foreach (Form f in Application.OpenForms)
+                        if (f is LyncPlusSkin.LyncPlusSkinDlg) NativeHost.Print("popup at " + f.Location + ": " + f.Text);
+                    break;
+                case "noticeclick": // noticeclick <id>|<subject>|<information>|<sender>|<dept>|<time>: the detail closes after 1 s
+                    string[] c = arg.Split('|');
+                    CloseLater<InfoDetail>(1000);
+                    NativeHost.Print("OnClickNotifyInfoMsg=" + Main.Toolbar.OnClickNotifyInfoMsg(c[0], c[1], c[2], c[3], c[4], c[5]));
+                    break;
+                case "im":         // im <group id>|<sip>|<name>|<receiver>|<contents>|<text>|<subject>|<type>
+                    string[] m = arg.Split('|');
+                    Main.Toolbar.IMContentInformation(m[0], m[1], m[2], m[3], m[4], m[5], m[6], int.Parse(m[7]), Conv.Handle);
+                    NativeHost.Print("message stored for group " + m[0]);
+                    break;
+                case "group":      // group <sips>|<names>|<count>: the conversation's group id
+                    string[] g = arg.Split('|');
+                    string sql = "select * from GroupInfo where Sips='" + g[0].Replace("'", "''") + "'";
+                    NativeHost.Print("group id " + Main.Toolbar.RefreshData(g[0], g[1], sql, int.Parse(g[2])));
+                    break;
+                case "historyready":
+                    ((ProxyCtrl)Main.Toolbar).IMHistoryRecordReady();
+                    NativeHost.Print("history table ready");
+                    break;
+                case "phones":     // phones <mobile>|<home>|<work>|<other>: the signed-in contact's phones change
+                    string[] p = arg.Split('|');
+                    List<object> endpoints = new List<object>();
+                    ContactEndpointType[] types = { ContactEndpointType.MobilePhone, ContactEndpointType.HomePhone, ContactEndpointType.WorkPhone, ContactEndpointType.OtherPhone };
+                    for (int i = 0; i < types.Length && i < p.Length; i++) endpoints.Add(new ContactEndpoint(types[i], p[i]));
+                    LyncClient.GetClient().Self.Contact.SetContactInformation(ContactInformationType.ContactEndpoints, endpoints);
+                    NativeHost.Print("phones changed");
+                    break;
                 case "wait":
                     Pump(int.Parse(arg));
                     break;
@@ -95,6 +138,31 @@ namespace LyncHost
                     NativeHost.Print("unknown command: " + a[0]);
                     break;
             }
+        }
+
+        ToolStrip ToolbarStrip()
+        {
+            foreach (Control c in Main.Toolbar.Controls)
+                if (c is ToolStrip) return (ToolStrip)c;
+            return null;
+        }
+
+        void PrintToolbar()
+        {
+            foreach (ToolStripItem item in ToolbarStrip().Items)
+                NativeHost.Print("toolbar " + item.Name + " visible=" + item.Visible + " text=" + item.Text + " tip=" + item.ToolTipText);
+        }
+
+        /// Closes the first open form of type T after ms (the user reading a modal dialog).
+        public static void CloseLater<T>(int ms) where T : Form
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = ms };
+            timer.Tick += delegate
+            {
+                foreach (Form f in Application.OpenForms)
+                    if (f is T) { NativeHost.Print("closing " + typeof(T).Name + ": " + f.Text); timer.Stop(); f.Close(); return; }
+            };
+            timer.Start();
         }
 
         public static unsafe void SendPresence(Control ctrl, int code, string displayName, string text, string note)

@@ -57,7 +57,9 @@ namespace LyncHost
         static IntPtr OnSend(IntPtr h, uint msg, IntPtr w, IntPtr l)
         {
             Control c = Control.FromHandle(h);
-            return c == null ? IntPtr.Zero : Dispatch(c, h, msg, w, l);
+            if (c == null) return IntPtr.Zero;
+            // a message sent from a worker thread is handled on the window's thread, as in Win32
+            return c.InvokeRequired ? (IntPtr)c.Invoke((Func<IntPtr>)(() => Dispatch(c, h, msg, w, l))) : Dispatch(c, h, msg, w, l);
         }
         static IntPtr OnPost(IntPtr h, uint msg, IntPtr w, IntPtr l)
         {
