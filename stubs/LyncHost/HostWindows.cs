@@ -14,6 +14,7 @@ namespace LyncHost
         public readonly TabControl Tabs = new TabControl { Dock = DockStyle.Fill };
         public LyncCLRConnector Toolbar;
         public LyncPlusOrgCtrl OrgPage;
+        public BusinessBook.BookCtrTree BookPage;
 
         public MainWindow()
         {

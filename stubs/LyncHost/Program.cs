@@ -31,6 +31,7 @@ namespace LyncHost
             Main.Toolbar = NativeHost.Create<ProxyCtrl>(Main, DockStyle.Top);
             Main.Toolbar.m_pOuterHostFrame = NativeHost.NewFrame(out OuterFrame);
             Main.OrgPage = Main.AddPage<LyncPlusOrgCtrl>("组织机构");
+            Main.BookPage = Main.AddPage<BusinessBook.BookCtrTree>("企业通讯录");
             Conv = new ConversationWindow();
             Conv.Show();
             Conv.ConversationCtrl = NativeHost.Create<LyncplusConversationCtrl>(Conv, DockStyle.Top);
@@ -103,7 +104,7 @@ namespace LyncHost
                     break;
                 case "noticeclick": // noticeclick <id>|<subject>|<information>|<sender>|<dept>|<time>: the detail closes after 1 s
                     string[] c = arg.Split('|');
-                    CloseLater<InfoDetail>(1000);
+                    CloseLater("InfoDetail", 1000);
                     NativeHost.Print("OnClickNotifyInfoMsg=" + Main.Toolbar.OnClickNotifyInfoMsg(c[0], c[1], c[2], c[3], c[4], c[5]));
                     break;
                 case "im":         // im <group id>|<sip>|<name>|<receiver>|<contents>|<text>|<subject>|<type>
@@ -127,6 +128,28 @@ namespace LyncHost
                     for (int i = 0; i < types.Length && i < p.Length; i++) endpoints.Add(new ContactEndpoint(types[i], p[i]));
                     LyncClient.GetClient().Self.Contact.SetContactInformation(ContactInformationType.ContactEndpoints, endpoints);
                     NativeHost.Print("phones changed");
+                    break;
+                case "book":       // book <departments text>: the first load of the address book
+                    Main.Tabs.SelectedTab = (TabPage)Main.BookPage.Parent;
+                    CloseLater("MessageBoxForm", 1500);
+                    Main.BookPage.DBHelper.InitLoadTwoNode(Main.BookPage.TreBook.Nodes, arg);
+                    PrintTree(Main.BookPage.TreBook.Nodes, "");
+                    NativeHost.Print("message label visible=" + Main.BookPage.LblTreMsg.Visible);
+                    break;
+                case "expand":     // expand <department id>|<its text>
+                    string[] x = arg.Split(new[] { '|' }, 2);
+                    TreeNode dept = Main.BookPage.TreBook.Nodes.Find(x[0], true)[0];
+                    dept.Nodes.RemoveByKey("temp");
+                    Main.BookPage.DBHelper.AddToTheNode = dept;
+                    Main.BookPage.DBHelper.AddToTreeNode(x[1]);
+                    dept.Expand();
+                    PrintTree(dept.Nodes, "  ");
+                    break;
+                case "select":     // select <department id>: its contacts come from the book server
+                    Main.BookPage.TreBook.SelectedNode = Main.BookPage.TreBook.Nodes.Find(arg, true)[0];
+                    Pump(1500);
+                    foreach (ListViewItem item in Main.BookPage.LstContacts.Items) NativeHost.Print("contact " + item.Name + " " + item.Text);
+                    NativeHost.Print(Main.BookPage.LstContacts.Items.Count + " contacts");
                     break;
                 case "wait":
                     Pump(int.Parse(arg));
@@ -153,14 +176,23 @@ namespace LyncHost
                 NativeHost.Print("toolbar " + item.Name + " visible=" + item.Visible + " text=" + item.Text + " tip=" + item.ToolTipText);
         }
 
-        /// Closes the first open form of type T after ms (the user reading a modal dialog).
-        public static void CloseLater<T>(int ms) where T : Form
+        static void PrintTree(TreeNodeCollection nodes, string indent)
+        {
+            foreach (TreeNode node in nodes)
+            {
+                NativeHost.Print(indent + node.Name + " " + node.Text + " image=" + node.ImageIndex + " tag=" + node.Tag);
+                PrintTree(node.Nodes, indent + "  ");
+            }
+        }
+
+        /// Closes the first open form of the named type after ms (the user reading a modal dialog).
+        public static void CloseLater(string formType, int ms)
         {
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = ms };
             timer.Tick += delegate
             {
                 foreach (Form f in Application.OpenForms)
-                    if (f is T) { NativeHost.Print("closing " + typeof(T).Name + ": " + f.Text); timer.Stop(); f.Close(); return; }
+                    if (f.GetType().Name == formType) { NativeHost.Print("closing " + formType + ": " + f.Text); timer.Stop(); f.Close(); return; }
             };
             timer.Start();
         }

@@ -14,7 +14,9 @@ public static class Store
     {
         lock (s_lock)
         {
-            string path = Path.Combine(HostingEnvironment.MapPath("~/App_Data"), name + ".store.xml");
+            string dir = HostingEnvironment.MapPath("~/App_Data");
+            Directory.CreateDirectory(dir);
+            string path = Path.Combine(dir, name + ".store.xml");
             DataSet ds = new DataSet(name);
             if (File.Exists(path)) ds.ReadXml(path, XmlReadMode.ReadSchema);
             T result = use(ds);

@@ -9,5 +9,6 @@ protected void Page_Load(object sender, EventArgs e)
     if (string.IsNullOrEmpty(user) || string.IsNullOrEmpty(msg)) { Response.Write("missing UserID or MarqueeMsgID"); return; }
     Store.Use("broadcast", ds => { Store.Table(ds, "MarqueeRead", "UserID", "MarqueeMsgID", "ReadTime").Rows.Add(user, msg, DateTime.Now.ToString("s")); return 0; }, true);
     Response.Write("OK");
+    Response.End();
 }
 </script>
