@@ -1,4 +1,5 @@
 using OfflineMsgBackgroundWorker.Common;
+using SmsBackgroundWorker.Common;
 using System;
 using System.Data;
 using System.Data.SQLite;

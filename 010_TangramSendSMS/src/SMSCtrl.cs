@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using LyncPlus;
 using TangramSendSMS.Properties;
 using TangramSendSMS.Common;
+using OfflineMsgBackgroundWorker.Common;
 
 namespace TangramSendSMS
 {

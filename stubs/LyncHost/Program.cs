@@ -36,7 +36,7 @@ namespace LyncHost
             Conv.Show();
             Conv.ConversationCtrl = NativeHost.Create<LyncplusConversationCtrl>(Conv, DockStyle.Top);
             Conv.ConversationCtrl.Conversation = Conv.Conversation;
-            Conv.IMCtrl = NativeHost.Create<LyncIMUICtrl>(Conv, DockStyle.Fill);
+            Conv.IMCtrl = NativeHost.Create<TangramSendSMS.SMSCtrl>(Conv, DockStyle.Fill);
             Conv.IMCtrl.BringToFront();
             Application.DoEvents();
         }
@@ -150,6 +150,18 @@ namespace LyncHost
                     Pump(1500);
                     foreach (ListViewItem item in Main.BookPage.LstContacts.Items) NativeHost.Print("contact " + item.Name + " " + item.Text);
                     NativeHost.Print(Main.BookPage.LstContacts.Items.Count + " contacts");
+                    break;
+                case "sms":        // sms <text>|<extra numbers>: types into the SMS control and clicks send
+                    string[] t = arg.Split(new[] { '|' }, 2);
+                    Conv.IMCtrl.Controls.Find("txtSMSContent", true)[0].Text = t[0];
+                    Control numbers = Conv.IMCtrl.Controls.Find("txtAddTel", true)[0];
+                    numbers.Focus();
+                    numbers.Text = t.Length > 1 ? t[1] : "";
+                    Conv.IMCtrl.Focus();
+                    CloseLater("MessageBoxForm", 1000);
+                    ((Button)Conv.IMCtrl.Controls.Find("btnSend", true)[0]).PerformClick();
+                    Pump(2000);
+                    NativeHost.Print("send button enabled=" + Conv.IMCtrl.Controls.Find("btnSend", true)[0].Enabled);
                     break;
                 case "wait":
                     Pump(int.Parse(arg));

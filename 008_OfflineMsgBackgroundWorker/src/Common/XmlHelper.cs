@@ -4,6 +4,7 @@ using System.Data;
 using System.Xml;
 using System.Data.SQLite;
 using System.Collections.Generic;
+using SmsBackgroundWorker.Common;
 
 namespace OfflineMsgBackgroundWorker.Common
 {
