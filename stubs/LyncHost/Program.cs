@@ -163,6 +163,11 @@ namespace LyncHost
                     Pump(2000);
                     NativeHost.Print("send button enabled=" + Conv.IMCtrl.Controls.Find("btnSend", true)[0].Enabled);
                     break;
+                case "offline":    // offline <payload>: received offline messages, stored by the SaveOfflineMsg worker
+                    LyncCLRConnector.AsynAction("SaveOfflineMsg|" + arg, Main.Toolbar.Handle);
+                    Pump(1000);
+                    NativeHost.Print("offline messages handed to SaveOfflineMsg");
+                    break;
                 case "wait":
                     Pump(int.Parse(arg));
                     break;
