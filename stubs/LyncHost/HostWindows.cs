@@ -15,6 +15,9 @@ namespace LyncHost
         public LyncCLRConnector Toolbar;
         public LyncPlusOrgCtrl OrgPage;
         public BusinessBook.BookCtrTree BookPage;
+        public DeptMessageEdit.VersionInfo VersionPage;
+        /// The organisation tree the host shows in the organisation page, with its department menu.
+        public readonly TreeView OrgTree = new TreeView { Dock = DockStyle.Fill };
 
         public MainWindow()
         {

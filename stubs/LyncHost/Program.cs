@@ -12,6 +12,7 @@ using TangramCLR;
 using LyncplusProxy;
 using Microsoft.Lync.Model;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace LyncHost
 {
@@ -32,6 +33,9 @@ namespace LyncHost
             Main.Toolbar.m_pOuterHostFrame = NativeHost.NewFrame(out OuterFrame);
             Main.OrgPage = Main.AddPage<LyncPlusOrgCtrl>("组织机构");
             Main.BookPage = Main.AddPage<BusinessBook.BookCtrTree>("企业通讯录");
+            Main.VersionPage = Main.AddPage<DeptMessageEdit.VersionInfo>("版本");
+            Main.Tabs.SelectedIndex = 0;
+            AddOrgTree();
             Conv = new ConversationWindow();
             Conv.Show();
             Conv.ConversationCtrl = NativeHost.Create<LyncplusConversationCtrl>(Conv, DockStyle.Top);
@@ -168,6 +172,34 @@ namespace LyncHost
                     Pump(1000);
                     NativeHost.Print("offline messages handed to SaveOfflineMsg");
                     break;
+                case "deptsms":    // deptsms <department id> <text>: the department menu's SMS form, filled in and sent
+                    string[] ds = arg.Split(new[] { ' ' }, 2);
+                    WhenOpen("SmsFrm", f => { f.Controls["txtContent"].Text = ds[1]; ((Button)f.Controls["btnSend"]).PerformClick(); },
+                        f => f.Controls["lblState"].Text.StartsWith("短信提交"));
+                    new DeptMessageEdit.SmsSubmit().RightMenuAction(ds[0], "", Dept(ds[0]), "", "");
+                    break;
+                case "deptbroadcast": // deptbroadcast <department id> <subject>|<content>
+                    string[] db = arg.Split(new[] { ' ' }, 2);
+                    string[] sc = db[1].Split('|');
+                    WhenOpen("BroadFrm", f => { f.Controls["txtSubject"].Text = sc[0]; f.Controls["txtContent"].Text = sc[1]; ((Button)f.Controls["btnPublish"]).PerformClick(); },
+                        f => f.Controls["lblState"].Text != "");
+                    new DeptMessageEdit.PulishMsg().RightMenuAction(db[0], "", Dept(db[0]), "", "");
+                    break;
+                case "call":       // call <User>sip:a</User>…: an audio conversation with the users
+                    new DeptMessageEdit.LyncCall().AddLyncCall(arg);
+                    var started = LyncClient.GetAutomation().StartedConversations;
+                    NativeHost.Print(started.Count == 0 ? "no conversation started" : "started " + started[started.Count - 1].Modalities + " with " + string.Join(", ", started[started.Count - 1].Participants));
+                    break;
+                case "addfriends": // addfriends <User>sip:a</User>…: the add-friend form, all users chosen
+                    WhenOpen("msgFrm", f => ((Button)f.Controls["btnAdd"]).PerformClick(), f => true);
+                    new DeptMessageEdit.AddFriendList().AddFriend(arg);
+                    Pump(1500);
+                    Microsoft.Lync.Model.Group friends = LyncClient.GetClient().ContactManager.Groups[0];
+                    NativeHost.Print("group " + friends.Name + ": " + string.Join(", ", friends.Members.Select(c => c.Uri)));
+                    break;
+                case "version":
+                    NativeHost.Print("version page " + Main.VersionPage.strVersion + " at " + VersionUrl());
+                    break;
                 case "wait":
                     Pump(int.Parse(arg));
                     break;
@@ -191,6 +223,49 @@ namespace LyncHost
         {
             foreach (ToolStripItem item in ToolbarStrip().Items)
                 NativeHost.Print("toolbar " + item.Name + " visible=" + item.Visible + " text=" + item.Text + " tip=" + item.ToolTipText);
+        }
+
+        /// The host's organisation tree: departments with the right-click actions of part 004.
+        void AddOrgTree()
+        {
+            Main.OrgPage.Controls.Add(Main.OrgTree);
+            Main.OrgTree.Nodes.Add("D1", "总部").Tag = "<User>sip:alice@example.com</User><User>sip:bob@example.com</User>";
+            Main.OrgTree.Nodes.Add("D2", "研发部").Tag = "<User>sip:carol@example.com</User><User>sip:dave@example.com</User>";
+            ContextMenuStrip menu = new ContextMenuStrip();
+            menu.Items.Add("短消息", null, delegate { TreeNode n = Main.OrgTree.SelectedNode; new DeptMessageEdit.SmsSubmit().RightMenuAction(n.Name, "", n, "", ""); });
+            menu.Items.Add("发布广播", null, delegate { TreeNode n = Main.OrgTree.SelectedNode; new DeptMessageEdit.PulishMsg().RightMenuAction(n.Name, "", n, "", ""); });
+            menu.Items.Add("语音呼叫", null, delegate { new DeptMessageEdit.LyncCall().AddLyncCall((string)Main.OrgTree.SelectedNode.Tag); });
+            menu.Items.Add("添加好友", null, delegate { new DeptMessageEdit.AddFriendList().AddFriend((string)Main.OrgTree.SelectedNode.Tag); });
+            Main.OrgTree.ContextMenuStrip = menu;
+            Main.OrgTree.NodeMouseClick += (s, e) => Main.OrgTree.SelectedNode = e.Node;
+        }
+
+        TreeNode Dept(string id) { return Main.OrgTree.Nodes[id]; }
+
+        string VersionUrl()
+        {
+            WebBrowser browser = Main.VersionPage.Controls.OfType<WebBrowser>().FirstOrDefault();
+            try { return browser == null || browser.Url == null ? "(none)" : browser.Url.ToString(); }
+            catch (Exception e) { return "(the WebBrowser has no engine here: " + e.GetType().Name + ")"; }
+        }
+
+        /// When a form of the named type opens, does what the user would, then closes it once done holds.
+        public static void WhenOpen(string formType, Action<Form> act, Func<Form, bool> done)
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
+            Form acted = null;
+            timer.Tick += delegate
+            {
+                Form f = acted ?? Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.GetType().Name == formType);
+                if (f == null) return;
+                if (acted == null) { acted = f; act(f); }
+                if (!done(f)) return;
+                timer.Stop();
+                foreach (Control c in f.Controls)
+                    if (c is Label || c is CheckedListBox) NativeHost.Print(formType + " " + c.Name + ": " + (c is CheckedListBox ? string.Join(", ", ((CheckedListBox)c).CheckedItems.Cast<object>()) : c.Text));
+                f.Close();
+            };
+            timer.Start();
         }
 
         static void PrintTree(TreeNodeCollection nodes, string indent)

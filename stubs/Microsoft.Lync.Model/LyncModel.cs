@@ -19,10 +19,47 @@ namespace Microsoft.Lync.Model
         private static readonly LyncClient s_client = new LyncClient();
         private static readonly Automation s_automation = new Automation();
         private readonly ConversationManager m_manager = new ConversationManager();
+        private readonly ContactManager m_contacts = new ContactManager();
 
         public static LyncClient GetClient() { return s_client; }
         public static Automation GetAutomation() { return s_automation; }
         public ConversationManager ConversationManager { get { return m_manager; } }
+        public ContactManager ContactManager { get { return m_contacts; } }
+    }
+
+    public class ContactManager
+    {
+        private readonly Dictionary<string, Contact> m_contacts = new Dictionary<string, Contact>();
+        private readonly List<Group> m_groups = new List<Group> { new Group("Friends") };
+
+        /// The contact list's groups (one, "Friends", to start with).
+        public IList<Group> Groups { get { return m_groups; } }
+
+        public Contact GetContactByUri(string uri)
+        {
+            Contact contact;
+            if (!m_contacts.TryGetValue(uri, out contact))
+                m_contacts[uri] = contact = new Contact(uri);
+            return contact;
+        }
+    }
+
+    public class Group
+    {
+        private readonly List<Contact> m_members = new List<Contact>();
+        public Group(string name) { Name = name; }
+        public string Name { get; private set; }
+        /// The contacts the code added to this group, in order.
+        public IList<Contact> Members { get { return m_members; } }
+
+        public IAsyncResult BeginAddContact(Contact contact, AsyncCallback callback, object state)
+        {
+            if (!m_members.Contains(contact))
+                m_members.Add(contact);
+            return Extensibility.Automation.Completed(callback, state);
+        }
+
+        public void EndAddContact(IAsyncResult result) { }
     }
 
     public class Self
@@ -182,6 +219,11 @@ namespace Microsoft.Lync.Model.Extensibility
             IDictionary<AutomationModalitySettings, object> settings, AsyncCallback callback, object state)
         {
             m_started.Add(new StartedConversation { Modalities = modalities, Participants = new List<string>(participantUris), Settings = settings });
+            return Completed(callback, state);
+        }
+
+        internal static IAsyncResult Completed(AsyncCallback callback, object state)
+        {
             IAsyncResult result = new CompletedResult(state);
             if (callback != null)
                 callback(result);
