@@ -44,8 +44,19 @@ namespace LyncHost
             s_manager = (ITangramManager*)Alloc(sizeof(ITangramManager));
             block->pTangramManager = (IntPtr)s_manager;
             block->dwCLRProxy = GCHandle.ToIntPtr(GCHandle.Alloc(new object()));
+            block->dwTangramFile_SearAddress = ConfigString("FileServer/@Address");
+            block->dwTangramFile_UpLoadPage = ConfigString("FileServer/@UpLoadPage");
+            block->dwTangramPhoto_ServerAddress = ConfigString("PhotoServer/@Address");
+            block->dwTangramPhoto_UpLoadPage = ConfigString("PhotoServer/@UpLoadPage");
             NativeGlobals.g_pTangramCLRProxy = block;
             ProxyObj.InitTangram("");
+        }
+
+        /// A configuration value as a native UTF-16 string (zero when it is not configured).
+        static IntPtr ConfigString(string path)
+        {
+            XmlNode node = Config.SelectSingleNode("//configuration/" + path);
+            return node == null ? IntPtr.Zero : Marshal.StringToHGlobalUni(node.Value);
         }
 
         static IntPtr Alloc(int size)

@@ -200,6 +200,15 @@ namespace LyncHost
                 case "version":
                     NativeHost.Print("version page " + Main.VersionPage.strVersion + " at " + VersionUrl());
                     break;
+                case "upload":     // upload <0 file|1 picture> <path>: TangramFileService.UpLoadFile as the user
+                    string[] u = arg.Split(new[] { ' ' }, 2);
+                    TangramFileService files = new TangramFileService { FileType = int.Parse(u[0]) };
+                    string completed = null;
+                    files.OnHasComplete += path => completed = path ?? "";
+                    NativeHost.Print("UpLoadFile returned '" + files.UpLoadFile(u[1], LyncCLRConnector.User) + "'");
+                    for (int i = 0; i < 100 && completed == null; i++) Pump(50);
+                    NativeHost.Print("upload finished: FilePathAtServer='" + files.FilePathAtServer + "'");
+                    break;
                 case "wait":
                     Pump(int.Parse(arg));
                     break;

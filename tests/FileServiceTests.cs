@@ -1,0 +1,149 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using LyncHost;
+using TangramCLR;
+using Xunit;
+
+namespace LyncPlus.Tests
+{
+    /// A container that records the Tangram messages its hosted form sends up.
+    public class ProbeContainer : Panel
+    {
+        public int Closing;
+        protected override void WndProc(ref Message m) { if (m.Msg == 1157) Closing++; base.WndProc(ref m); }
+    }
+
+    /// A hosted form that answers the closing message itself when Answer is 100.
+    public class ProbeForm : Form
+    {
+        public int Answer, Closing;
+        protected override void WndProc(ref Message m)
+        {
+            if (m.Msg == 1157) { Closing++; m.Result = (IntPtr)Answer; return; }
+            base.WndProc(ref m);
+        }
+    }
+
+    [Collection("Host")]
+    public class FileServiceTests
+    {
+        readonly HostFixture fx;
+        public FileServiceTests(HostFixture fx) { this.fx = fx; }
+
+        static string Upload(TangramFileService svc, string path, out string returned)
+        {
+            string done = null;
+            TangramFileService.HasCompleteHandle handler = p => done = p ?? "";
+            svc.OnHasComplete += handler;
+            returned = svc.UpLoadFile(path, "sip:tester@example.com");
+            HostFixture.PumpUntil(() => done != null);
+            svc.OnHasComplete -= handler;
+            return done;
+        }
+
+        [Fact]
+        public void UploadsAFileAndAPicture_AndKeepsEachServerPath()
+        {
+            string dir = TestPaths.NewDir();
+            string file = Path.Combine(dir, "report.txt"), picture = Path.Combine(dir, "face.png");
+            File.WriteAllText(file, "report " + Guid.NewGuid());
+            File.WriteAllBytes(picture, new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 });
+            var svc = new TangramFileService();
+            Assert.Equal("http://127.0.0.1/FileServer/", svc.ServerAddress);
+
+            Assert.Equal("uploads/file/sip_tester@example.com/report.txt", Upload(svc, file, out string first));
+            Assert.Equal("", first);
+            svc.FileType = 1;
+            Assert.Equal("uploads/photo/sip_tester@example.com/face.png", Upload(svc, picture, out first));
+            Assert.Equal("", first);
+            Assert.Equal("UpLoad.aspx", svc.UpLoadPage);
+            svc.FileType = 0;
+            Assert.Equal("uploads/file/sip_tester@example.com/report.txt", svc.FilePathAtServer);
+            Upload(svc, file, out first);
+            Assert.Equal("uploads/file/sip_tester@example.com/report.txt", first);
+
+            string stored = Path.Combine(TestPaths.RepoRoot, "stubs/Servers/App_Data");
+            Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(Path.Combine(stored, "uploads/file/sip_tester@example.com/report.txt")));
+            Assert.Equal(File.ReadAllBytes(picture), File.ReadAllBytes(Path.Combine(stored, "uploads/photo/sip_tester@example.com/face.png")));
+        }
+
+        [Fact]
+        public unsafe void ANameWithoutADot_OrAServerThatIsDown_LeavesThePath()
+        {
+            string dir = TestPaths.NewDir();
+            string noDot = Path.Combine(dir, "README"), ok = Path.Combine(dir, "ok.txt");
+            File.WriteAllText(noDot, "x");
+            File.WriteAllText(ok, "y");
+            var svc = new TangramFileService();
+            Upload(svc, ok, out _);
+            string path = svc.FilePathAtServer;
+            Upload(svc, noDot, out _);
+            Assert.Equal(path, svc.FilePathAtServer);
+
+            IntPtr saved = NativeGlobals.g_pTangramCLRProxy->dwTangramFile_SearAddress;
+            NativeGlobals.g_pTangramCLRProxy->dwTangramFile_SearAddress = Marshal.StringToHGlobalUni("http://127.0.0.1:9/");
+            try
+            {
+                Upload(svc, ok, out _);
+                Assert.Equal(path, svc.FilePathAtServer);
+            }
+            finally { NativeGlobals.g_pTangramCLRProxy->dwTangramFile_SearAddress = saved; }
+        }
+
+        static void DelegateEvent(Control obj, int type)
+        {
+            object proxy = GCHandle.FromIntPtr(Marshal.ReadIntPtr(Module1.g_pTangramCLRProxy, 56)).Target;
+            proxy.GetType().GetMethod("DelegateEvent").Invoke(proxy, new object[] { obj, type });
+        }
+
+        [Fact]
+        public void DelegateEvent_HostedFormsAndControls()
+        {
+            var container = new ProbeContainer { Dock = DockStyle.Fill };
+            fx.Host.Main.AddPage<Panel>("hosted").Controls.Add(container);
+
+            var form = new ProbeForm { TopLevel = false, Visible = true };
+            var inner = new Panel { BackColor = Color.Transparent };
+            var box = new TextBox();
+            var label = new Label { BackColor = Color.Transparent };
+            inner.Controls.Add(box);
+            inner.Controls.Add(label);
+            form.Controls.Add(inner);
+            DelegateEvent(form, 1);
+            container.Controls.Add(form);
+            form.CreateControl();
+            Assert.Equal(Color.White, inner.BackColor);
+            Assert.Equal(Color.White, label.BackColor);
+            Assert.NotEqual(Color.White, form.BackColor);
+
+            form.ActiveControl = box;
+            typeof(Control).GetMethod("OnMouseClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(form, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0) });
+            Assert.Same(box, form.ActiveControl);
+
+            form.Close();
+            Assert.Equal(1, form.Closing);
+            Assert.Equal(1, container.Closing);
+            var answering = new ProbeForm { TopLevel = false, Answer = 100, Visible = true };
+            DelegateEvent(answering, 1);
+            container.Controls.Add(answering);
+            answering.Close();
+            Assert.Equal(1, answering.Closing);
+            Assert.Equal(1, container.Closing);
+
+            var ctrl = new UserControl();
+            var first = new TextBox();
+            ctrl.Controls.Add(first);
+            ctrl.Controls.Add(new TextBox());
+            DelegateEvent(ctrl, 0);
+            container.Controls.Add(ctrl);
+            typeof(Control).GetMethod("OnMouseClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(ctrl, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0) });
+            Assert.Same(first, ctrl.ActiveControl);
+        }
+    }
+}
