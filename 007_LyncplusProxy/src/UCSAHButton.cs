@@ -110,7 +110,9 @@ namespace LyncplusProxy
             Point PointN = new Point(center.X + 1, center.Y);
             // The tip pixel is set directly through a separate screen DC as well as by the
             // one-pixel line below.
-            SetPixel(GetDC(this.Handle), PointN.X, PointN.Y, 0xffffff);
+            IntPtr hdcPixel = GetDC(this.Handle);
+            SetPixel(hdcPixel, PointN.X, PointN.Y, 0xffffff);
+            ReleaseDC(this.Handle, hdcPixel);
 
             g.DrawLine(new Pen(Color.White), new Point(center.X + 1, center.Y), new Point(center.X + 1, center.Y));
             g.DrawLine(new Pen(Color.White), new Point(PointN.X - 1, PointN.Y - 1), new Point(PointN.X - 1, PointN.Y + 1));
@@ -132,7 +134,9 @@ namespace LyncplusProxy
 
             Point center = new Point(this.Width / 2, this.Height / 2);
             Point PointN = new Point(center.X - 1, center.Y);
-            SetPixel(GetDC(this.Handle), PointN.X, PointN.Y, 0xffffff);
+            IntPtr hdcPixel = GetDC(this.Handle);
+            SetPixel(hdcPixel, PointN.X, PointN.Y, 0xffffff);
+            ReleaseDC(this.Handle, hdcPixel);
 
             g.DrawLine(new Pen(Color.White), new Point(center.X - 1, center.Y), new Point(center.X - 1, center.Y));
             g.DrawLine(new Pen(Color.White), new Point(PointN.X + 1, PointN.Y - 1), new Point(PointN.X + 1, PointN.Y + 1));

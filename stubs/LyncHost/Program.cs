@@ -209,6 +209,11 @@ namespace LyncHost
                     for (int i = 0; i < 100 && completed == null; i++) Pump(50);
                     NativeHost.Print("upload finished: FilePathAtServer='" + files.FilePathAtServer + "'");
                     break;
+                case "drawn":      // drawn: a window with the custom-drawn controls of part 007
+                    DrawnWindow().Show();
+                    Pump(500);
+                    NativeHost.Print("drawn controls shown; window DCs still open: " + W32Bridge.OpenDCs);
+                    break;
                 case "wait":
                     Pump(int.Parse(arg));
                     break;
@@ -275,6 +280,19 @@ namespace LyncHost
                 f.Close();
             };
             timer.Start();
+        }
+
+        /// The example window for UCButton, UCDateTime and two UCSAHButtons (">" and "<").
+        public static Form DrawnWindow()
+        {
+            Form f = new Form { Text = "LyncPlus drawn controls", StartPosition = FormStartPosition.Manual, Bounds = new Rectangle(0, 580, 260, 200) };
+            f.Controls.Add(new UCButton { Name = "button", Text = "确定", Bounds = new Rectangle(10, 10, 80, 30),
+                MyBackColor = Color.FromArgb(200, 230, 200), MyBorderColor = Color.FromArgb(0, 100, 0), MyOverFontColor = Color.Red });
+            f.Controls.Add(new UCDateTime { Name = "date", Bounds = new Rectangle(10, 50, 140, 24), Value = new DateTime(2026, 12, 13),
+                MyBackColor = Color.FromArgb(255, 250, 220), MyBorderColor = Color.FromArgb(90, 90, 90) });
+            f.Controls.Add(new UCSAHButton { Name = "next", Text = ">", Bounds = new Rectangle(10, 90, 30, 40), MyForeColor = Color.FromArgb(120, 120, 120) });
+            f.Controls.Add(new UCSAHButton { Name = "prev", Text = "<", Bounds = new Rectangle(50, 90, 30, 40), MyForeColor = Color.FromArgb(120, 120, 120) });
+            return f;
         }
 
         static void PrintTree(TreeNodeCollection nodes, string indent)

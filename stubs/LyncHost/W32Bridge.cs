@@ -15,7 +15,8 @@ namespace LyncHost
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate IntPtr HwndFn(IntPtr h);
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate int RelFn(IntPtr h, IntPtr dc);
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate IntPtr AncFn(IntPtr h, uint flags);
-        [DllImport("w32stub")] static extern void w32stub_register(IntPtr send, IntPtr post, IntPtr getdc, IntPtr getwindowdc, IntPtr rel, IntPtr getparent, IntPtr getancestor);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate uint PixelFn(IntPtr hdc, int x, int y, uint color);
+        [DllImport("w32stub")] static extern void w32stub_register(IntPtr send, IntPtr post, IntPtr getdc, IntPtr getwindowdc, IntPtr rel, IntPtr getparent, IntPtr getancestor, IntPtr setpixel);
         [DllImport("w32stub")] static extern IntPtr w32stub_lowmem(UIntPtr size);
 
         // kept alive for the life of the process
@@ -23,6 +24,7 @@ namespace LyncHost
         static readonly HwndFn s_getdc = OnGetDC, s_parent = OnGetParent;
         static readonly RelFn s_rel = OnReleaseDC;
         static readonly AncFn s_ancestor = OnGetAncestor;
+        static readonly PixelFn s_pixel = OnSetPixel;
         static readonly Dictionary<IntPtr, Graphics> s_dcs = new Dictionary<IntPtr, Graphics>();
         static readonly MethodInfo s_wndProc = typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
         static bool s_registered;
@@ -34,7 +36,7 @@ namespace LyncHost
             w32stub_register(Marshal.GetFunctionPointerForDelegate(s_send), Marshal.GetFunctionPointerForDelegate(s_post),
                 Marshal.GetFunctionPointerForDelegate(s_getdc), Marshal.GetFunctionPointerForDelegate(s_getdc),
                 Marshal.GetFunctionPointerForDelegate(s_rel), Marshal.GetFunctionPointerForDelegate(s_parent),
-                Marshal.GetFunctionPointerForDelegate(s_ancestor));
+                Marshal.GetFunctionPointerForDelegate(s_ancestor), Marshal.GetFunctionPointerForDelegate(s_pixel));
         }
 
         /// A UTF-16 copy of text below 2 GB, so code that reads the address back as an int finds it.
@@ -85,6 +87,15 @@ namespace LyncHost
             IntPtr hdc = g.GetHdc();
             s_dcs[hdc] = g;
             return hdc;
+        }
+        /// gdi32 SetPixel on a DC handed out here (COLORREF is 0x00BBGGRR).
+        static uint OnSetPixel(IntPtr hdc, int x, int y, uint color)
+        {
+            if (!s_dcs.ContainsKey(hdc)) return uint.MaxValue;
+            using (Graphics g = Graphics.FromHdc(hdc))
+            using (SolidBrush brush = new SolidBrush(Color.FromArgb((int)(color & 0xFF), (int)((color >> 8) & 0xFF), (int)((color >> 16) & 0xFF))))
+                g.FillRectangle(brush, x, y, 1, 1);
+            return color;
         }
         static int OnReleaseDC(IntPtr h, IntPtr hdc)
         {

@@ -9,16 +9,18 @@ typedef IP (*cb_send_t)(IP hwnd, uint32_t msg, IP w, IP l);
 typedef IP (*cb_hwnd_t)(IP hwnd);
 typedef int (*cb_rel_t)(IP hwnd, IP hdc);
 typedef IP (*cb_anc_t)(IP hwnd, uint32_t flags);
+typedef uint32_t (*cb_pixel_t)(IP hdc, int x, int y, uint32_t color);
 static cb_send_t g_send, g_post;
 static cb_hwnd_t g_getdc, g_getwindowdc, g_getparent;
 static cb_anc_t g_getancestor;
+static cb_pixel_t g_setpixel;
 static cb_rel_t  g_releasedc;
 static uint32_t g_lasterr;
 
 void w32stub_register(cb_send_t send, cb_send_t post, cb_hwnd_t getdc, cb_hwnd_t getwindowdc,
-                      cb_rel_t releasedc, cb_hwnd_t getparent, cb_anc_t getancestor) {
+                      cb_rel_t releasedc, cb_hwnd_t getparent, cb_anc_t getancestor, cb_pixel_t setpixel) {
   g_send = send; g_post = post; g_getdc = getdc; g_getwindowdc = getwindowdc;
-  g_releasedc = releasedc; g_getparent = getparent; g_getancestor = getancestor;
+  g_releasedc = releasedc; g_getparent = getparent; g_getancestor = getancestor; g_setpixel = setpixel;
 }
 /* Memory below 2 GB, for answers the code reads back through a 32-bit int (e.g. a string address). */
 void* w32stub_lowmem(size_t size) {
@@ -42,4 +44,4 @@ int ReleaseDC(IP h, IP hdc)         { return g_releasedc ? g_releasedc(h, hdc) :
 uint32_t GetLastError(void)         { return g_lasterr; }
 int CloseHandle(IP h)               { return 1; }
 /* gdi32 */
-uint32_t SetPixel(IP hdc, int x, int y, uint32_t color) { return 0x00C0FFEE; }
+uint32_t SetPixel(IP hdc, int x, int y, uint32_t color) { return g_setpixel ? g_setpixel(hdc, x, y, color) : (uint32_t)-1; }
