@@ -280,6 +280,8 @@ namespace LyncplusProxy
                 CreateLocalDB();
                 //获取配置信息中的webservice地址
                 GetUrl();
+                //检测推送服务是否连通，然后开始定时收取邮件
+                new Thread(() => { UserHelper.WebConnection = OffLineMessagesMethod.WebServiceIsConnection(_url); BeginInvokeGetEmail(); }) { IsBackground = true }.Start();
                 SQLiteHelper.CreateLocalTable();
                 //绑定联系人电话变化事件
                 LyncClient.GetClient().Self.Contact.ContactInformationChanged += Contact_ContactInformationChanged;
@@ -1064,10 +1066,9 @@ namespace LyncplusProxy
                     {
                         var dlgGetEmail = new GetEmailDelegate(GetEmailCount);
                         dlgGetEmail.BeginInvoke(CallBackForGetEmail, dlgGetEmail);
-
-                        // 900000 ms is 15 minutes between mail polls.
-                        Thread.Sleep(900000);
                     }
+                    // 900000 ms is 15 minutes between mail polls, also while there is no connection.
+                    Thread.Sleep(900000);
                 }
             }
             catch (Exception)

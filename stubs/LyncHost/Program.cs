@@ -97,6 +97,9 @@ namespace LyncHost
                     Main.Toolbar.OnNotifyInfoMsg(int.Parse(args[0]), int.Parse(args[1]));
                     PrintToolbar();
                     break;
+                case "buttons":    // the toolbar's buttons (the mail poll sets the mail button's text)
+                    PrintToolbar();
+                    break;
                 case "toolbar":    // toolbar Msg|Email|PSW: clicks a toolbar button
                     ToolbarStrip().Items["toolStrip" + arg + "Button"].PerformClick();
                     break;

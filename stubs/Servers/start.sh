@@ -6,6 +6,7 @@ here=$(cd "$(dirname "$0")" && pwd)
 run=${SERVERS_RUN:-/tmp/lyncplus-servers}
 mkdir -p "$run/tmp" "$run/nginx"
 "$here/stop.sh" >/dev/null 2>&1 || true
+"$here/tls.sh"
 sed -e "s#@ROOT@#$here#g" -e "s#@RUN@#$run#g" "$here/nginx.conf" > "$run/nginx.conf"
 export MONO_IOMAP=all
 TMPDIR="$run/tmp" nohup fastcgi-mono-server4 /applications=/:"$here" /socket=tcp:127.0.0.1:9009 \

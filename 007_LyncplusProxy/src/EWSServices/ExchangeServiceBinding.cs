@@ -22,7 +22,7 @@ namespace LyncplusProxy.EWSServices
         [SoapHeader("RequestServerVersionValue")]
         [SoapDocumentMethod(Ews.Messages + "/GetFolder", Use = SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Bare)]
         [return: XmlElement("GetFolderResponse", Namespace = Ews.Messages)]
-        public GetFolderResponseType GetFolder([XmlElement(Namespace = Ews.Messages)] GetFolderType GetFolder1)
+        public GetFolderResponseType GetFolder([XmlElement("GetFolder", Namespace = Ews.Messages)] GetFolderType GetFolder1)
         {
             return (GetFolderResponseType)Invoke("GetFolder", new object[] { GetFolder1 })[0];
         }
@@ -30,7 +30,7 @@ namespace LyncplusProxy.EWSServices
         [SoapHeader("RequestServerVersionValue")]
         [SoapDocumentMethod(Ews.Messages + "/FindItem", Use = SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Bare)]
         [return: XmlElement("FindItemResponse", Namespace = Ews.Messages)]
-        public FindItemResponseType FindItem([XmlElement(Namespace = Ews.Messages)] FindItemType FindItem1)
+        public FindItemResponseType FindItem([XmlElement("FindItem", Namespace = Ews.Messages)] FindItemType FindItem1)
         {
             return (FindItemResponseType)Invoke("FindItem", new object[] { FindItem1 })[0];
         }
@@ -38,7 +38,7 @@ namespace LyncplusProxy.EWSServices
         [SoapHeader("RequestServerVersionValue")]
         [SoapDocumentMethod(Ews.Messages + "/GetItem", Use = SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Bare)]
         [return: XmlElement("GetItemResponse", Namespace = Ews.Messages)]
-        public GetItemResponseType GetItem([XmlElement(Namespace = Ews.Messages)] GetItemType GetItem1)
+        public GetItemResponseType GetItem([XmlElement("GetItem", Namespace = Ews.Messages)] GetItemType GetItem1)
         {
             return (GetItemResponseType)Invoke("GetItem", new object[] { GetItem1 })[0];
         }
@@ -46,7 +46,7 @@ namespace LyncplusProxy.EWSServices
         [SoapHeader("RequestServerVersionValue")]
         [SoapDocumentMethod(Ews.Messages + "/CreateItem", Use = SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Bare)]
         [return: XmlElement("CreateItemResponse", Namespace = Ews.Messages)]
-        public CreateItemResponseType CreateItem([XmlElement(Namespace = Ews.Messages)] CreateItemType CreateItem1)
+        public CreateItemResponseType CreateItem([XmlElement("CreateItem", Namespace = Ews.Messages)] CreateItemType CreateItem1)
         {
             return (CreateItemResponseType)Invoke("CreateItem", new object[] { CreateItem1 })[0];
         }

@@ -18,7 +18,7 @@ public static class Store
             Directory.CreateDirectory(dir);
             string path = Path.Combine(dir, name + ".store.xml");
             DataSet ds = new DataSet(name);
-            if (File.Exists(path)) ds.ReadXml(path, XmlReadMode.ReadSchema);
+            if (File.Exists(path)) ds.ReadXml(path);
             T result = use(ds);
             if (save) ds.WriteXml(path, XmlWriteMode.WriteSchema);
             return result;
