@@ -18,12 +18,6 @@ namespace LyncPlus.Tests
         readonly HostFixture fx;
         public DeptMenuTests(HostFixture fx) { this.fx = fx; }
 
-        static string Store(string name)
-        {
-            string path = Path.Combine(TestPaths.RepoRoot, "stubs/Servers/App_Data", name + ".store.xml");
-            return File.Exists(path) ? File.ReadAllText(path) : "";
-        }
-
         [Fact]
         public void SmsToADepartment_IsQueuedAndReachesTheSmsService()
         {
@@ -33,7 +27,7 @@ namespace LyncPlus.Tests
                 f => (state = f.Controls["lblState"].Text).StartsWith("短信提交"));
             new SmsSubmit().RightMenuAction("D2", "", new TreeNode("研发部") { Name = "D2" }, "", "");
             Assert.Equal("短信提交完成!", state);
-            Assert.Contains(text, Store("sms"));
+            Assert.Contains(text, TestPaths.ServerStore("sms"));
             using (var conn = new SQLiteConnection("Data Source=" + Path.Combine(fx.DataDir, "LyncplusLocalData.tangram")))
             {
                 conn.Open();
@@ -50,7 +44,7 @@ namespace LyncPlus.Tests
                 f => (state = f.Controls["lblState"].Text) != "");
             new PulishMsg().RightMenuAction("D1", "", new TreeNode("总部"), "", "");
             Assert.StartsWith("发布结果：", state);
-            string store = Store("broadcast");
+            string store = TestPaths.ServerStore("broadcast");
             Assert.Contains("<Subject>" + subject + "</Subject>", store);
             Assert.Contains("<DeptID>D1</DeptID>", store);
         }

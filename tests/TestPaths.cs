@@ -1,4 +1,6 @@
 using System;
+using System.Data;
+using System.Data.SQLite;
 using System.IO;
 
 namespace LyncPlus.Tests
@@ -19,6 +21,25 @@ namespace LyncPlus.Tests
             string dir = Path.Combine(Path.GetTempPath(), "lyncplus-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             return dir;
+        }
+
+        /// What a stand-in server stored (stubs/Servers/App_Data/<name>.store.xml), or "".
+        public static string ServerStore(string name)
+        {
+            string path = Path.Combine(RepoRoot, "stubs/Servers/App_Data", name + ".store.xml");
+            return File.Exists(path) ? File.ReadAllText(path) : "";
+        }
+
+        /// A query on one of the SQLite files the parts keep in the data folder.
+        public static DataTable Query(string db, string sql)
+        {
+            using (var conn = new SQLiteConnection("Data Source=" + db))
+            using (var adapter = new SQLiteDataAdapter(sql, conn))
+            {
+                var t = new DataTable();
+                adapter.Fill(t);
+                return t;
+            }
         }
 
         public static string Write(string dir, string name, string text)

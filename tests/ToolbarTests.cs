@@ -28,32 +28,15 @@ namespace LyncPlus.Tests
 
         string HistoryDb { get { return Path.Combine(fx.DataDir, "LyncplusLocalHistoryData.tangram"); } }
 
-        DataTable Query(string db, string sql)
-        {
-            using (var conn = new SQLiteConnection("Data Source=" + db))
-            using (var adapter = new SQLiteDataAdapter(sql, conn))
-            {
-                var t = new DataTable();
-                adapter.Fill(t);
-                return t;
-            }
-        }
-
-        static string ServerStore(string name)
-        {
-            string path = Path.Combine(TestPaths.RepoRoot, "stubs/Servers/App_Data", name + ".store.xml");
-            return File.Exists(path) ? File.ReadAllText(path) : "";
-        }
-
         [Fact]
         public void Load_CreatesTheHistoryAndLocalDatabases()
         {
-            string tables = string.Join(",", Query(HistoryDb, "select name from sqlite_master where type='table' order by name").Rows.Cast<DataRow>().Select(r => r[0]));
+            string tables = string.Join(",", TestPaths.Query(HistoryDb, "select name from sqlite_master where type='table' order by name").Rows.Cast<DataRow>().Select(r => r[0]));
             Assert.Contains("BroadcastMsg", tables);
             Assert.Contains("GroupInfo", tables);
             Assert.Contains("IMHistoryRecord", tables);
             Assert.Contains("Subject", tables);
-            string local = string.Join(",", Query(Path.Combine(fx.DataDir, "LyncplusLocalData.tangram"), "select name from sqlite_master where type='table' order by name").Rows.Cast<DataRow>().Select(r => r[0]));
+            string local = string.Join(",", TestPaths.Query(Path.Combine(fx.DataDir, "LyncplusLocalData.tangram"), "select name from sqlite_master where type='table' order by name").Rows.Cast<DataRow>().Select(r => r[0]));
             Assert.Equal("SMSSend2,SMSSendForDept,SelfInfo", local);
         }
 
@@ -110,7 +93,7 @@ namespace LyncPlus.Tests
             timer.Start();
             Assert.True(toolbar.OnClickNotifyInfoMsg(id, "Fire drill", "At 3pm", "Admin", "HR", "2026-12-13"));
             Assert.Equal("Fire drill", detail);
-            Assert.Contains("<MarqueeMsgID>" + id + "</MarqueeMsgID>", ServerStore("broadcast"));
+            Assert.Contains("<MarqueeMsgID>" + id + "</MarqueeMsgID>", TestPaths.ServerStore("broadcast"));
             Assert.False(toolbar.OnClickNotifyInfoMsg("", "x", "x", "x", "x", "x"));
         }
 
@@ -121,11 +104,11 @@ namespace LyncPlus.Tests
             string text = "note " + group;
             toolbar.IMContentInformation(group, "sip:a@example.com", "Alice", "sip:bob@example.com", "<DIV>" + text + "</DIV>", "", "Plans", 1, fx.Host.Conv.Handle);
             toolbar.IMContentInformation(group, "sip:a@example.com", "Alice", "sip:bob@example.com", "<p>raw</p>", "", "Plans", 3, fx.Host.Conv.Handle);
-            DataTable rows = Query(HistoryDb, "select TxtContents, MessageType from IMHistoryRecord where groupID='" + group + "' order by IMID");
+            DataTable rows = TestPaths.Query(HistoryDb, "select TxtContents, MessageType from IMHistoryRecord where groupID='" + group + "' order by IMID");
             Assert.Equal(new[] { text, "1", "", "1" }, rows.Rows.Cast<DataRow>().SelectMany(r => r.ItemArray).Select(v => v.ToString()));
-            Assert.Equal(1L, Query(HistoryDb, "select count(*) from Subject where groupID='" + group + "'").Rows[0][0]);
-            Assert.True(HostFixture.PumpUntil(() => ServerStore("pushmessage").Contains(text)));
-            Assert.Contains("<MsgTo>bob@example.com</MsgTo>", ServerStore("pushmessage"));
+            Assert.Equal(1L, TestPaths.Query(HistoryDb, "select count(*) from Subject where groupID='" + group + "'").Rows[0][0]);
+            Assert.True(HostFixture.PumpUntil(() => TestPaths.ServerStore("pushmessage").Contains(text)));
+            Assert.Contains("<MsgTo>bob@example.com</MsgTo>", TestPaths.ServerStore("pushmessage"));
         }
 
         [Fact]
@@ -149,9 +132,9 @@ namespace LyncPlus.Tests
             string sips = "sip:x" + Guid.NewGuid().ToString("N") + "@example.com";
             string sql = "select * from GroupInfo where Sips='" + sips + "'";
             string id = toolbar.RefreshData(sips, "X^Y", sql, 9);
-            Assert.Equal("2", Query(HistoryDb, "select membercount from GroupInfo where groupID='" + id + "'").Rows[0][0].ToString());
+            Assert.Equal("2", TestPaths.Query(HistoryDb, "select membercount from GroupInfo where groupID='" + id + "'").Rows[0][0].ToString());
             Assert.Equal(id, toolbar.RefreshData(sips, "X^Y^Z", sql, 0));
-            Assert.Equal("X^Y^Z|3", string.Join("|", Query(HistoryDb, "select Names, membercount from GroupInfo where groupID='" + id + "'").Rows[0].ItemArray));
+            Assert.Equal("X^Y^Z|3", string.Join("|", TestPaths.Query(HistoryDb, "select Names, membercount from GroupInfo where groupID='" + id + "'").Rows[0].ItemArray));
             Assert.NotEqual(id, toolbar.RefreshData(sips + "2", "X", "select * from GroupInfo where Sips='" + sips + "2'", 1));
         }
 
@@ -171,8 +154,8 @@ namespace LyncPlus.Tests
                         "insert into IMHistoryRecord values('" + group + "','sip:o','O','<DIV>it''s old</DIV>','it''s old','',datetime('now'),0)", conn).ExecuteNonQuery();
                 }
                 toolbar.IMHistoryRecordReady();
-                Assert.Equal("it's old", Query(HistoryDb, "select TxtContents from IMHistoryRecord where groupID='" + group + "' and IMID is not null").Rows[0][0]);
-                Assert.Equal(0L, Query(HistoryDb, "select count(*) from sqlite_master where name='orgIMHistoryRecord'").Rows[0][0]);
+                Assert.Equal("it's old", TestPaths.Query(HistoryDb, "select TxtContents from IMHistoryRecord where groupID='" + group + "' and IMID is not null").Rows[0][0]);
+                Assert.Equal(0L, TestPaths.Query(HistoryDb, "select count(*) from sqlite_master where name='orgIMHistoryRecord'").Rows[0][0]);
                 Assert.Equal(new[] { "invoke from ProxyCtrl" }, seen);
                 Assert.False(ProxyCtrl.IsHistoryRecordUpdate);
             }
@@ -185,9 +168,9 @@ namespace LyncPlus.Tests
             string mobile = new Random().Next(10000000, 99999999).ToString();
             var endpoints = new List<object> { new ContactEndpoint(ContactEndpointType.MobilePhone, "(139)" + mobile), new ContactEndpoint(ContactEndpointType.WorkPhone, "8888") };
             LyncClient.GetClient().Self.Contact.SetContactInformation(ContactInformationType.ContactEndpoints, endpoints);
-            Assert.True(HostFixture.PumpUntil(() => ServerStore("pushmessage").Contains("<MobilePhone>139" + mobile + "</MobilePhone>")));
-            Assert.Contains("<WorkPhone>8888</WorkPhone>", ServerStore("pushmessage"));
-            Assert.Equal("139" + mobile, Query(Path.Combine(fx.DataDir, "LyncplusLocalData.tangram"), "select PropertyValue from SelfInfo where PropertyName='MobilePhone'").Rows[0][0]);
+            Assert.True(HostFixture.PumpUntil(() => TestPaths.ServerStore("pushmessage").Contains("<MobilePhone>139" + mobile + "</MobilePhone>")));
+            Assert.Contains("<WorkPhone>8888</WorkPhone>", TestPaths.ServerStore("pushmessage"));
+            Assert.Equal("139" + mobile, TestPaths.Query(Path.Combine(fx.DataDir, "LyncplusLocalData.tangram"), "select PropertyValue from SelfInfo where PropertyName='MobilePhone'").Rows[0][0]);
             Assert.False(LocalDBHelper.IsUpdate("MobilePhone", "139" + mobile));
             Assert.True(LocalDBHelper.IsUpdate("MobilePhone", "1"));
         }
