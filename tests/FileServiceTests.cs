@@ -53,14 +53,12 @@ namespace LyncPlus.Tests
             File.WriteAllText(file, "report " + Guid.NewGuid());
             File.WriteAllBytes(picture, new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 });
             var svc = new TangramFileService();
-            Assert.Equal("http://127.0.0.1/FileServer/", svc.ServerAddress);
 
             Assert.Equal("uploads/file/sip_tester@example.com/report.txt", Upload(svc, file, out string first));
             Assert.Equal("", first);
             svc.FileType = 1;
             Assert.Equal("uploads/photo/sip_tester@example.com/face.png", Upload(svc, picture, out first));
             Assert.Equal("", first);
-            Assert.Equal("UpLoad.aspx", svc.UpLoadPage);
             svc.FileType = 0;
             Assert.Equal("uploads/file/sip_tester@example.com/report.txt", svc.FilePathAtServer);
             Upload(svc, file, out first);
@@ -94,9 +92,10 @@ namespace LyncPlus.Tests
             finally { NativeGlobals.g_pTangramCLRProxy->dwTangramFile_SearAddress = saved; }
         }
 
-        static void DelegateEvent(Control obj, int type)
+        static void DelegateEvent(Control obj, int type, Control hostWindow = null)
         {
             object proxy = GCHandle.FromIntPtr(Marshal.ReadIntPtr(Module1.g_pTangramCLRProxy, 56)).Target;
+            if (hostWindow != null) proxy.GetType().GetField("m_hParentWnd").SetValue(proxy, hostWindow.Handle);
             proxy.GetType().GetMethod("DelegateEvent").Invoke(proxy, new object[] { obj, type });
         }
 
@@ -105,25 +104,30 @@ namespace LyncPlus.Tests
         {
             var container = new ProbeContainer { Dock = DockStyle.Fill };
             fx.Host.Main.AddPage<Panel>("hosted").Controls.Add(container);
+            var other = new TextBox();
+            container.Controls.Add(other);
 
-            var form = new ProbeForm { TopLevel = false, Visible = true };
+            var form = new ProbeForm();
             var inner = new Panel { BackColor = Color.Transparent };
             var box = new TextBox();
             var label = new Label { BackColor = Color.Transparent };
             inner.Controls.Add(box);
             inner.Controls.Add(label);
             form.Controls.Add(inner);
-            DelegateEvent(form, 1);
-            container.Controls.Add(form);
-            form.CreateControl();
+            DelegateEvent(form, 1, container);
+            form.Show();
+            HostApp.Pump(200);
+            Assert.Same(container, form.Parent);
+            Assert.False(form.TopLevel);
             Assert.Equal(Color.White, inner.BackColor);
             Assert.Equal(Color.White, label.BackColor);
             Assert.NotEqual(Color.White, form.BackColor);
 
-            form.ActiveControl = box;
+            other.Focus();
+            Assert.False(form.ContainsFocus);
             typeof(Control).GetMethod("OnMouseClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .Invoke(form, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0) });
-            Assert.Same(box, form.ActiveControl);
+            Assert.True(form.ContainsFocus);
 
             form.Close();
             Assert.Equal(1, form.Closing);

@@ -13,6 +13,7 @@ using LyncplusProxy;
 using Microsoft.Lync.Model;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace LyncHost
 {
@@ -36,13 +37,25 @@ namespace LyncHost
             Main.VersionPage = Main.AddPage<DeptMessageEdit.VersionInfo>("版本");
             Main.Tabs.SelectedIndex = 0;
             AddOrgTree();
-            Conv = new ConversationWindow();
-            Conv.Show();
-            Conv.ConversationCtrl = NativeHost.Create<LyncplusConversationCtrl>(Conv, DockStyle.Top);
-            Conv.ConversationCtrl.Conversation = Conv.Conversation;
-            Conv.IMCtrl = NativeHost.Create<TangramSendSMS.SMSCtrl>(Conv, DockStyle.Fill);
-            Conv.IMCtrl.BringToFront();
+            Conv = OpenConversation();
             Application.DoEvents();
+        }
+
+        /// The user data given to the conversation, in order.
+        readonly List<KeyValuePair<string, string>> UserData = new List<KeyValuePair<string, string>>();
+
+        /// A conversation window as the host opens one: the conversation's user data is set on its
+        /// conversation control before the SMS control is created.
+        ConversationWindow OpenConversation()
+        {
+            ConversationWindow w = new ConversationWindow();
+            w.Show();
+            w.ConversationCtrl = NativeHost.Create<LyncplusConversationCtrl>(w, DockStyle.Top);
+            w.ConversationCtrl.Conversation = w.Conversation;
+            foreach (KeyValuePair<string, string> d in UserData) w.ConversationCtrl[d.Key] = d.Value;
+            w.IMCtrl = NativeHost.Create<TangramSendSMS.SMSCtrl>(w, DockStyle.Fill);
+            w.IMCtrl.BringToFront();
+            return w;
         }
 
         /// Runs one host command; each is one call into the parts' code.
@@ -70,7 +83,8 @@ namespace LyncHost
                     NativeHost.Print("outer frame attached=" + Marshal.ReadInt32(OuterFrame));
                     break;
                 case "userdata":   // userdata <key> <value>: the conversation's user data
-                    Conv.ConversationCtrl[args[0]] = args.Length > 1 ? arg.Substring(args[0].Length + 1) : "";
+                    UserData.Add(new KeyValuePair<string, string>(args[0], args.Length > 1 ? arg.Substring(args[0].Length + 1) : ""));
+                    Conv.ConversationCtrl[args[0]] = UserData[UserData.Count - 1].Value;
                     NativeHost.Print("userdata " + args[0] + "=" + Conv.IMCtrl.get_UsersData(args[0]));
                     break;
                 case "orgdata":    // orgdata <key> <value>: the organisation control's user data
@@ -88,6 +102,14 @@ namespace LyncHost
                     ToolStrip strip = (ToolStrip)Conv.ConversationCtrl.Controls[0];
                     strip.Items[arg + "Button"].PerformClick();
                     break;
+                case "newconv":    // newconv: a new conversation window; prints the SMS control's receivers list
+                    Conv = OpenConversation();
+                    Pump(300);
+                    foreach (ListViewItem item in ((ListView)Conv.IMCtrl.Controls.Find("lstChoose", true)[0]).Items) NativeHost.Print("receiver " + item.Text);
+                    break;
+                case "hostform":   // hostform <title>: a form handed to TangramProxy.DelegateEvent, hosted in a main-window page
+                    HostForm(arg);
+                    break;
                 case "closeconv":
                     Conv.IMCtrl.CloseConversation();
                     Pump(300);
@@ -102,6 +124,13 @@ namespace LyncHost
                     break;
                 case "toolbar":    // toolbar Msg|Email|PSW: clicks a toolbar button
                     ToolbarStrip().Items["toolStrip" + arg + "Button"].PerformClick();
+                    break;
+                case "aboutlink":  // aboutlink: clicks the update link of the open About box (after toolbar PSW)
+                    Form about = Application.OpenForms.Cast<Form>().First(f => f is VersionFrm);
+                    LinkLabel link = (LinkLabel)about.Controls["linklbUpdate"];
+                    typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
+                    Pump(500);
                     break;
                 case "notice":     // notice <subject>|<information>|<link>|<ms>|<sender>|<dept>|<time>
                     string[] n = arg.Split('|');
@@ -227,6 +256,30 @@ namespace LyncHost
                     NativeHost.Print("unknown command: " + a[0]);
                     break;
             }
+        }
+
+        /// The native host's part for a hosted form: m_hParentWnd of the TangramProxy that InitTangram bound
+        /// to the native block is set to a host window, and the form is handed to DelegateEvent and shown.
+        /// Then, with the focus on the tab strip, a click on the form away from its text box.
+        unsafe void HostForm(string title)
+        {
+            TabPage page = new TabPage(title) { Name = "hosted " + title };
+            Main.Tabs.TabPages.Add(page);
+            Main.Tabs.SelectedTab = page;
+            Form form = new Form { Text = title };
+            form.Controls.Add(new TextBox { Name = "notes", Bounds = new Rectangle(10, 10, 200, 20) });
+            object proxy = GCHandle.FromIntPtr(NativeGlobals.g_pTangramCLRProxy->dwCLRProxy).Target;
+            proxy.GetType().GetField("m_hParentWnd").SetValue(proxy, page.Handle);
+            proxy.GetType().GetMethod("DelegateEvent").Invoke(proxy, new object[] { form, 1 });
+            form.Show();
+            Pump(300);
+            NativeHost.Print("form " + title + " parent=" + (form.Parent == null ? "(none)" : form.Parent.Name) + " top-level=" + form.TopLevel);
+            Main.Tabs.Focus();
+            NativeHost.Print("before the click, focus on the form: " + form.ContainsFocus);
+            Module1.SendMessageW((int)form.Handle, 0x0201, 1, 50 << 16 | 50);
+            Module1.SendMessageW((int)form.Handle, 0x0202, 0, 50 << 16 | 50);
+            Pump(200);
+            NativeHost.Print("after a click on the form, text box focused: " + form.Controls["notes"].Focused);
         }
 
         ToolStrip ToolbarStrip()

@@ -16,7 +16,8 @@ namespace LyncHost
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate int RelFn(IntPtr h, IntPtr dc);
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate IntPtr AncFn(IntPtr h, uint flags);
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate uint PixelFn(IntPtr hdc, int x, int y, uint color);
-        [DllImport("w32stub")] static extern void w32stub_register(IntPtr send, IntPtr post, IntPtr getdc, IntPtr getwindowdc, IntPtr rel, IntPtr getparent, IntPtr getancestor, IntPtr setpixel);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate IntPtr SetParentFn(IntPtr child, IntPtr parent);
+        [DllImport("w32stub")] static extern void w32stub_register(IntPtr send, IntPtr post, IntPtr getdc, IntPtr getwindowdc, IntPtr rel, IntPtr getparent, IntPtr getancestor, IntPtr setpixel, IntPtr setparent);
         [DllImport("w32stub")] static extern IntPtr w32stub_lowmem(UIntPtr size);
 
         // kept alive for the life of the process
@@ -25,6 +26,7 @@ namespace LyncHost
         static readonly RelFn s_rel = OnReleaseDC;
         static readonly AncFn s_ancestor = OnGetAncestor;
         static readonly PixelFn s_pixel = OnSetPixel;
+        static readonly SetParentFn s_setparent = OnSetParent;
         static readonly Dictionary<IntPtr, Graphics> s_dcs = new Dictionary<IntPtr, Graphics>();
         static readonly MethodInfo s_wndProc = typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
         static bool s_registered;
@@ -36,7 +38,8 @@ namespace LyncHost
             w32stub_register(Marshal.GetFunctionPointerForDelegate(s_send), Marshal.GetFunctionPointerForDelegate(s_post),
                 Marshal.GetFunctionPointerForDelegate(s_getdc), Marshal.GetFunctionPointerForDelegate(s_getdc),
                 Marshal.GetFunctionPointerForDelegate(s_rel), Marshal.GetFunctionPointerForDelegate(s_parent),
-                Marshal.GetFunctionPointerForDelegate(s_ancestor), Marshal.GetFunctionPointerForDelegate(s_pixel));
+                Marshal.GetFunctionPointerForDelegate(s_ancestor), Marshal.GetFunctionPointerForDelegate(s_pixel),
+                Marshal.GetFunctionPointerForDelegate(s_setparent));
         }
 
         /// A UTF-16 copy of text below 2 GB, so code that reads the address back as an int finds it.
@@ -74,6 +77,22 @@ namespace LyncHost
         {
             Control c = Control.FromHandle(h);
             return c == null || c.Parent == null ? IntPtr.Zero : c.Parent.Handle;
+        }
+        /// user32 SetParent: the child window becomes a child of the parent window's control (a form stops
+        /// being top-level) and is shown inside it; answers the previous parent.
+        static IntPtr OnSetParent(IntPtr h, IntPtr parent)
+        {
+            Control c = Control.FromHandle(h), p = Control.FromHandle(parent);
+            if (c == null || p == null) return IntPtr.Zero;
+            IntPtr previous = c.Parent == null ? IntPtr.Zero : c.Parent.Handle;
+            // moved once the caller is done: the move recreates the window's handle
+            c.BeginInvoke((Action)(() =>
+            {
+                if (c is Form) ((Form)c).TopLevel = false;
+                p.Controls.Add(c);
+                c.Show();
+            }));
+            return previous;
         }
         static IntPtr OnGetAncestor(IntPtr h, uint flags)
         {
