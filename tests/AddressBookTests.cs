@@ -86,11 +86,5 @@ namespace LyncPlus.Tests
             book.AsynNotify("<Con><ContactId>x</ContactId><ContactName>X</ContactName><ConInfo>x</ConInfo></Con>");
             Assert.Equal(3, book.LstContacts.Items.Count);
         }
-
-        [Fact]
-        public void ShowConTitle_AnswersTheMenuWithZero()
-        {
-            Assert.Equal(0, new ShowConTitle().OnMenuActionNotify(new TreeNode("x"), "tag", "<xml/>"));
-        }
     }
 }

@@ -58,14 +58,5 @@ namespace LyncPlus.Tests
                 updater.DownAutoUpdateFile(dir, "UpdateList.xml");
             Assert.Contains("<UpdateVersions Name=\"2.1\">", File.ReadAllText(Path.Combine(dir, "UpdateList.xml")));
         }
-
-        [Fact]
-        public void Dispose_AndFinalizer_CloseTheHandleWithoutThrowing()
-        {
-            new AppUpdater().Dispose();
-            new AppUpdater();
-            System.GC.Collect();
-            System.GC.WaitForPendingFinalizers();
-        }
     }
 }

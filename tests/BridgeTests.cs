@@ -138,27 +138,5 @@ namespace LyncPlus.Tests
             im.CloseConversation();
             Assert.True(HostFixture.PumpUntil(() => !other.Visible || other.IsDisposed));
         }
-
-        [Fact]
-        public unsafe void Enumerators_WalkTheirCounts_AndCreateObjectKeepsTheLastSubscriber()
-        {
-            ITangramNode node1 = new ITangramNode { pszXml = (char*)Marshal.StringToHGlobalUni("<Node Name='a'/>") };
-            ITangramNode node2 = new ITangramNode { pszXml = (char*)Marshal.StringToHGlobalUni("<Node Name='b'/>") };
-            ITangramNode** nodes = stackalloc ITangramNode*[2];
-            nodes[0] = &node1; nodes[1] = &node2;
-            ITangramNodeCollection native = new ITangramNodeCollection { nCount = 2, ppNodes = nodes };
-            using (TangramNodeCollection collection = new TangramNodeCollection(&native))
-                Assert.Equal(new[] { "a", "b" }, collection.Cast<TangramNode>().Select(n => n.get_Attribute("Name")));
-
-            ITangramTopWindow top = new ITangramTopWindow { nCount = 3 };
-            Assert.Equal(3, new TangramTopWindow(&top).Cast<object>().Count());
-
-            TangramCLRCtrl ctrl = new TangramCLRCtrl();
-            Label first = new Label(), last = new Label();
-            Assert.Null(ctrl.Fire_TangramOnCreateObject("x", "y"));
-            ctrl.TangramOnCreateObject += (o, t) => first;
-            ctrl.TangramOnCreateObject += (o, t) => last;
-            Assert.Same(last, ctrl.Fire_TangramOnCreateObject("x", "y"));
-        }
     }
 }

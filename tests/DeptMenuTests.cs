@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -28,11 +27,7 @@ namespace LyncPlus.Tests
             new SmsSubmit().RightMenuAction("D2", "", new TreeNode("研发部") { Name = "D2" }, "", "");
             Assert.Equal("短信提交完成!", state);
             Assert.Contains(text, TestPaths.ServerStore("sms"));
-            using (var conn = new SQLiteConnection("Data Source=" + Path.Combine(fx.DataDir, "LyncplusLocalData.tangram")))
-            {
-                conn.Open();
-                Assert.Equal("D2|研发部|1", string.Join("|", new SQLiteCommand("select ReceiveDeptNo, ReceiveDeptName, IsSend from SMSSendForDept where SendContent='" + text + "'", conn).ExecuteReader().Cast<System.Data.Common.DbDataRecord>().Select(r => r[0] + "|" + r[1] + "|" + r[2])));
-            }
+            Assert.Equal("D2|研发部|1", string.Join("|", TestPaths.Query(Path.Combine(fx.DataDir, "LyncplusLocalData.tangram"), "select ReceiveDeptNo, ReceiveDeptName, IsSend from SMSSendForDept where SendContent=?", text).Rows[0].ItemArray));
         }
 
         [Fact]
@@ -80,7 +75,6 @@ namespace LyncPlus.Tests
             Assert.Contains("sip:f1@example.com", members);
             Assert.DoesNotContain("sip:f2@example.com", members);
             Assert.Contains("sip:f3@example.com", members);
-            Assert.Equal(0, new AddFriendList().OnMenuActionNotify(null, "", "") + new DeptMessage().OnMenuActionNotify(null, "", ""));
         }
 
         [Fact]

@@ -82,8 +82,8 @@ namespace LyncPlus.Tests
             Assert.True(HostFixture.Logged("host: WriteInfo <div><font size='2' color='dimgray'>发送短信保存完成,其中 1 个联系人为空号码, 2 个重复号码,正在提交...</font></div> bg=FFFFFF"));
             Assert.True(HostFixture.PumpUntil(() => Find(sms, "btnSend").Enabled));
             Assert.Equal("13800000001|alice@example.com|1,13900000009||1",
-                string.Join(",", TestPaths.Query(Path.Combine(fx.DataDir, "LyncplusLocalData.tangram"), "select ReceiveNo, ReceiveName, IsSend from SMSSend2 where SendContent='" + text + "' order by ReceiveNo").Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray))));
-            Assert.Equal("D1|HQ|1", string.Join(",", TestPaths.Query(Path.Combine(fx.DataDir, "LyncplusLocalData.tangram"), "select ReceiveDeptNo, ReceiveDeptName, IsSend from SMSSendForDept where SendContent='" + text + "'").Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray))));
+                string.Join(",", TestPaths.Query(Path.Combine(fx.DataDir, "LyncplusLocalData.tangram"), "select ReceiveNo, ReceiveName, IsSend from SMSSend2 where SendContent=? order by ReceiveNo", text).Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray))));
+            Assert.Equal("D1|HQ|1", string.Join(",", TestPaths.Query(Path.Combine(fx.DataDir, "LyncplusLocalData.tangram"), "select ReceiveDeptNo, ReceiveDeptName, IsSend from SMSSendForDept where SendContent=?", text).Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray))));
             Assert.True(HostFixture.Logged("host: WriteInfo <div><font size='2' color='dimgray'>短信提交完成!</font></div> bg=FFFFFF"));
             string server = TestPaths.ServerStore("sms");
             Assert.Contains("<ReceiveNo>13900000009</ReceiveNo>", server);
@@ -99,7 +99,7 @@ namespace LyncPlus.Tests
             ((ConversationWindow)sms.TopLevelControl).ContactInfo = "<Receivers><Receiver><Sip>sip:dave@example.com</Sip><CellPhoneNumber>13700000004</CellPhoneNumber></Receiver></Receivers>";
             Send(sms, text, Hint);
             Assert.True(HostFixture.PumpUntil(() => Find(sms, "btnSend").Enabled));
-            Assert.Equal("13700000004|dave@example.com", string.Join("|", TestPaths.Query(Path.Combine(fx.DataDir, "LyncplusLocalData.tangram"), "select ReceiveNo, ReceiveName from SMSSend2 where SendContent='" + text + "'").Rows[0].ItemArray));
+            Assert.Equal("13700000004|dave@example.com", string.Join("|", TestPaths.Query(Path.Combine(fx.DataDir, "LyncplusLocalData.tangram"), "select ReceiveNo, ReceiveName from SMSSend2 where SendContent=?", text).Rows[0].ItemArray));
         }
 
         [Fact]
@@ -111,7 +111,7 @@ namespace LyncPlus.Tests
             Send(sms, text, "");
             Assert.True(HostFixture.PumpUntil(() => NativeHost.Log.Count(l => l.Contains("短信提交失败!")) > failed));
             Assert.True(Find(sms, "btnSend").Enabled);
-            Assert.Equal("0", TestPaths.Query(Path.Combine(fx.DataDir, "LyncplusLocalData.tangram"), "select IsSend from SMSSend2 where SendContent='" + text + "'").Rows[0][0].ToString());
+            Assert.Equal("0", TestPaths.Query(Path.Combine(fx.DataDir, "LyncplusLocalData.tangram"), "select IsSend from SMSSend2 where SendContent=?", text).Rows[0][0].ToString());
         }
     }
 }

@@ -30,12 +30,13 @@ namespace LyncPlus.Tests
             return File.Exists(path) ? File.ReadAllText(path) : "";
         }
 
-        /// A query on one of the SQLite files the parts keep in the data folder.
-        public static DataTable Query(string db, string sql)
+        /// A query on one of the SQLite files the parts keep in the data folder; values bind to its ? in order.
+        public static DataTable Query(string db, string sql, params object[] values)
         {
             using (var conn = new SQLiteConnection("Data Source=" + db))
             using (var adapter = new SQLiteDataAdapter(sql, conn))
             {
+                foreach (object value in values) adapter.SelectCommand.Parameters.Add(new SQLiteParameter { Value = value });
                 var t = new DataTable();
                 adapter.Fill(t);
                 return t;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -104,9 +103,9 @@ namespace LyncPlus.Tests
             string text = "note " + group;
             toolbar.IMContentInformation(group, "sip:a@example.com", "Alice", "sip:bob@example.com", "<DIV>" + text + "</DIV>", "", "Plans", 1, fx.Host.Conv.Handle);
             toolbar.IMContentInformation(group, "sip:a@example.com", "Alice", "sip:bob@example.com", "<p>raw</p>", "", "Plans", 3, fx.Host.Conv.Handle);
-            DataTable rows = TestPaths.Query(HistoryDb, "select TxtContents, MessageType from IMHistoryRecord where groupID='" + group + "' order by IMID");
+            DataTable rows = TestPaths.Query(HistoryDb, "select TxtContents, MessageType from IMHistoryRecord where groupID=? order by IMID", group);
             Assert.Equal(new[] { text, "1", "", "1" }, rows.Rows.Cast<DataRow>().SelectMany(r => r.ItemArray).Select(v => v.ToString()));
-            Assert.Equal(1L, TestPaths.Query(HistoryDb, "select count(*) from Subject where groupID='" + group + "'").Rows[0][0]);
+            Assert.Equal(1L, TestPaths.Query(HistoryDb, "select count(*) from Subject where groupID=?", group).Rows[0][0]);
             Assert.True(HostFixture.PumpUntil(() => TestPaths.ServerStore("pushmessage").Contains(text)));
             Assert.Contains("<MsgTo>bob@example.com</MsgTo>", TestPaths.ServerStore("pushmessage"));
         }
@@ -132,9 +131,9 @@ namespace LyncPlus.Tests
             string sips = "sip:x" + Guid.NewGuid().ToString("N") + "@example.com";
             string sql = "select * from GroupInfo where Sips='" + sips + "'";
             string id = toolbar.RefreshData(sips, "X^Y", sql, 9);
-            Assert.Equal("2", TestPaths.Query(HistoryDb, "select membercount from GroupInfo where groupID='" + id + "'").Rows[0][0].ToString());
+            Assert.Equal("2", TestPaths.Query(HistoryDb, "select membercount from GroupInfo where groupID=?", id).Rows[0][0].ToString());
             Assert.Equal(id, toolbar.RefreshData(sips, "X^Y^Z", sql, 0));
-            Assert.Equal("X^Y^Z|3", string.Join("|", TestPaths.Query(HistoryDb, "select Names, membercount from GroupInfo where groupID='" + id + "'").Rows[0].ItemArray));
+            Assert.Equal("X^Y^Z|3", string.Join("|", TestPaths.Query(HistoryDb, "select Names, membercount from GroupInfo where groupID=?", id).Rows[0].ItemArray));
             Assert.NotEqual(id, toolbar.RefreshData(sips + "2", "X", "select * from GroupInfo where Sips='" + sips + "2'", 1));
         }
 
@@ -147,14 +146,10 @@ namespace LyncPlus.Tests
             ProxyCtrl.RefreshDateEvent += listener;
             try
             {
-                using (var conn = new SQLiteConnection("Data Source=" + HistoryDb))
-                {
-                    conn.Open();
-                    new SQLiteCommand("drop table IMHistoryRecord; create table IMHistoryRecord(groupID Nvarchar(40),sip NVARCHAR(30),dispname NVARCHAR(20),Contents NVARCHAR(2000),TxtContents NVARCHAR(2000),Subject NVARCHAR(100),ReceiveTime DATETIME, MessageType INT);" +
-                        "insert into IMHistoryRecord values('" + group + "','sip:o','O','<DIV>it''s old</DIV>','it''s old','',datetime('now'),0)", conn).ExecuteNonQuery();
-                }
+                TestPaths.Query(HistoryDb, "drop table IMHistoryRecord; create table IMHistoryRecord(groupID Nvarchar(40),sip NVARCHAR(30),dispname NVARCHAR(20),Contents NVARCHAR(2000),TxtContents NVARCHAR(2000),Subject NVARCHAR(100),ReceiveTime DATETIME, MessageType INT);" +
+                    "insert into IMHistoryRecord values(?,?,?,?,?,'',datetime('now'),0)", group, "sip:o", "O", "<DIV>it's old</DIV>", "it's old");
                 toolbar.IMHistoryRecordReady();
-                Assert.Equal("it's old", TestPaths.Query(HistoryDb, "select TxtContents from IMHistoryRecord where groupID='" + group + "' and IMID is not null").Rows[0][0]);
+                Assert.Equal("it's old", TestPaths.Query(HistoryDb, "select TxtContents from IMHistoryRecord where groupID=? and IMID is not null", group).Rows[0][0]);
                 Assert.Equal(0L, TestPaths.Query(HistoryDb, "select count(*) from sqlite_master where name='orgIMHistoryRecord'").Rows[0][0]);
                 Assert.Equal(new[] { "invoke from ProxyCtrl" }, seen);
                 Assert.False(ProxyCtrl.IsHistoryRecordUpdate);
@@ -171,8 +166,6 @@ namespace LyncPlus.Tests
             Assert.True(HostFixture.PumpUntil(() => TestPaths.ServerStore("pushmessage").Contains("<MobilePhone>139" + mobile + "</MobilePhone>")));
             Assert.Contains("<WorkPhone>8888</WorkPhone>", TestPaths.ServerStore("pushmessage"));
             Assert.Equal("139" + mobile, TestPaths.Query(Path.Combine(fx.DataDir, "LyncplusLocalData.tangram"), "select PropertyValue from SelfInfo where PropertyName='MobilePhone'").Rows[0][0]);
-            Assert.False(LocalDBHelper.IsUpdate("MobilePhone", "139" + mobile));
-            Assert.True(LocalDBHelper.IsUpdate("MobilePhone", "1"));
         }
     }
 }

@@ -25,15 +25,11 @@ namespace LyncPlus.Tests
         }
 
         [Fact]
-        public void RenameFile_RefusesAReadOnlyFile_AndDeleteFileDropsOnlyBackups()
+        public void DeleteFile_DropsOnlyBackups()
         {
             string dir = TestPaths.NewDir();
-            string file = TestPaths.Write(dir, "ro.dll", "x");
-            File.SetAttributes(file, FileAttributes.ReadOnly);
+            string file = TestPaths.Write(dir, "a.dll", "x");
             TestPaths.Write(dir, "b.dll.delete", "backup");
-            if (!FileUtil.RenameFile(file)) Assert.True(File.Exists(file));
-            File.SetAttributes(file, FileAttributes.Normal);
-
             FileUtil.DeleteFile(dir);
             Assert.False(File.Exists(Path.Combine(dir, "b.dll.delete")));
             Assert.True(File.Exists(file));

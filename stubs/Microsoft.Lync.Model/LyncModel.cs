@@ -68,9 +68,9 @@ namespace Microsoft.Lync.Model
         public Contact Contact { get { return m_contact; } }
     }
 
-    public enum ContactInformationType { DisplayName, ContactEndpoints }
+    public enum ContactInformationType { ContactEndpoints }
 
-    public enum ContactEndpointType { WorkPhone, MobilePhone, HomePhone, OtherPhone, Lync }
+    public enum ContactEndpointType { WorkPhone, MobilePhone, HomePhone, OtherPhone }
 
     public class ContactEndpoint
     {
@@ -112,35 +112,23 @@ namespace Microsoft.Lync.Model
 
 namespace Microsoft.Lync.Model.Conversation
 {
-    public enum ConversationProperty { Subject, ConferencingUri }
+    public enum ConversationProperty { ConferencingUri }
 
     public class Conversation
     {
         private readonly Dictionary<ConversationProperty, object> m_properties = new Dictionary<ConversationProperty, object>();
         public IDictionary<ConversationProperty, object> Properties { get { return m_properties; } }
         public event EventHandler<ConversationPropertyChangedEventArgs> PropertyChanged;
-
-        /// The client side of a change: stores the property and raises PropertyChanged.
-        public void SetProperty(ConversationProperty property, object value)
-        {
-            m_properties[property] = value;
-            EventHandler<ConversationPropertyChangedEventArgs> handler = PropertyChanged;
-            if (handler != null)
-                handler(this, new ConversationPropertyChangedEventArgs(property, value));
-        }
     }
 
     public class ConversationManager
     {
-        private readonly List<Conversation> m_conversations = new List<Conversation>();
-        public IList<Conversation> Conversations { get { return m_conversations; } }
         public event EventHandler<ConversationManagerEventArgs> ConversationAdded;
         public event EventHandler<ConversationManagerEventArgs> ConversationRemoved;
 
         public Conversation AddConversation()
         {
             Conversation conversation = new Conversation();
-            m_conversations.Add(conversation);
             EventHandler<ConversationManagerEventArgs> handler = ConversationAdded;
             if (handler != null)
                 handler(this, new ConversationManagerEventArgs(conversation));
@@ -174,8 +162,8 @@ namespace Microsoft.Lync.Model.Conversation.AudioVideo
 
 namespace Microsoft.Lync.Model.Extensibility
 {
-    public enum AutomationModalities { InstantMessage = 1, Audio = 2, Video = 4 }
-    public enum AutomationModalitySettings { Subject, FirstInstantMessage }
+    public enum AutomationModalities { Audio = 2 }
+    public enum AutomationModalitySettings { }
 
     /// A conversation window of the client; its Handle is a window the host owns.
     public class ConversationWindow
