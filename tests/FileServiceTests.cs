@@ -92,13 +92,6 @@ namespace LyncPlus.Tests
             finally { NativeGlobals.g_pTangramCLRProxy->dwTangramFile_SearAddress = saved; }
         }
 
-        static void DelegateEvent(Control obj, int type, Control hostWindow = null)
-        {
-            object proxy = GCHandle.FromIntPtr(Marshal.ReadIntPtr(Module1.g_pTangramCLRProxy, 56)).Target;
-            if (hostWindow != null) proxy.GetType().GetField("m_hParentWnd").SetValue(proxy, hostWindow.Handle);
-            proxy.GetType().GetMethod("DelegateEvent").Invoke(proxy, new object[] { obj, type });
-        }
-
         [Fact]
         public void DelegateEvent_HostedFormsAndControls()
         {
@@ -114,7 +107,7 @@ namespace LyncPlus.Tests
             inner.Controls.Add(box);
             inner.Controls.Add(label);
             form.Controls.Add(inner);
-            DelegateEvent(form, 1, container);
+            HostApp.DelegateEvent(form, 1, container);
             form.Show();
             HostApp.Pump(200);
             Assert.Same(container, form.Parent);
@@ -133,7 +126,7 @@ namespace LyncPlus.Tests
             Assert.Equal(1, form.Closing);
             Assert.Equal(1, container.Closing);
             var answering = new ProbeForm { TopLevel = false, Answer = 100, Visible = true };
-            DelegateEvent(answering, 1);
+            HostApp.DelegateEvent(answering, 1, container);
             container.Controls.Add(answering);
             answering.Close();
             Assert.Equal(1, answering.Closing);
@@ -143,7 +136,7 @@ namespace LyncPlus.Tests
             var first = new TextBox();
             ctrl.Controls.Add(first);
             ctrl.Controls.Add(new TextBox());
-            DelegateEvent(ctrl, 0);
+            HostApp.DelegateEvent(ctrl, 0, container);
             container.Controls.Add(ctrl);
             typeof(Control).GetMethod("OnMouseClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .Invoke(ctrl, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0) });

@@ -83,8 +83,9 @@ namespace LyncHost
                     NativeHost.Print("outer frame attached=" + Marshal.ReadInt32(OuterFrame));
                     break;
                 case "userdata":   // userdata <key> <value>: the conversation's user data
-                    UserData.Add(new KeyValuePair<string, string>(args[0], args.Length > 1 ? arg.Substring(args[0].Length + 1) : ""));
-                    Conv.ConversationCtrl[args[0]] = UserData[UserData.Count - 1].Value;
+                    string value = args.Length > 1 ? arg.Substring(args[0].Length + 1) : "";
+                    UserData.Add(new KeyValuePair<string, string>(args[0], value));
+                    Conv.ConversationCtrl[args[0]] = value;
                     NativeHost.Print("userdata " + args[0] + "=" + Conv.IMCtrl.get_UsersData(args[0]));
                     break;
                 case "orgdata":    // orgdata <key> <value>: the organisation control's user data
@@ -261,16 +262,14 @@ namespace LyncHost
         /// The native host's part for a hosted form: m_hParentWnd of the TangramProxy that InitTangram bound
         /// to the native block is set to a host window, and the form is handed to DelegateEvent and shown.
         /// Then, with the focus on the tab strip, a click on the form away from its text box.
-        unsafe void HostForm(string title)
+        void HostForm(string title)
         {
             TabPage page = new TabPage(title) { Name = "hosted " + title };
             Main.Tabs.TabPages.Add(page);
             Main.Tabs.SelectedTab = page;
             Form form = new Form { Text = title };
             form.Controls.Add(new TextBox { Name = "notes", Bounds = new Rectangle(10, 10, 200, 20) });
-            object proxy = GCHandle.FromIntPtr(NativeGlobals.g_pTangramCLRProxy->dwCLRProxy).Target;
-            proxy.GetType().GetField("m_hParentWnd").SetValue(proxy, page.Handle);
-            proxy.GetType().GetMethod("DelegateEvent").Invoke(proxy, new object[] { form, 1 });
+            DelegateEvent(form, 1, page);
             form.Show();
             Pump(300);
             NativeHost.Print("form " + title + " parent=" + (form.Parent == null ? "(none)" : form.Parent.Name) + " top-level=" + form.TopLevel);
@@ -280,6 +279,15 @@ namespace LyncHost
             Module1.SendMessageW((int)form.Handle, 0x0202, 0, 50 << 16 | 50);
             Pump(200);
             NativeHost.Print("after a click on the form, text box focused: " + form.Controls["notes"].Focused);
+        }
+
+        /// Sets m_hParentWnd of the TangramProxy bound to the native block to the host window, and hands
+        /// it the form (type 1) or control (type 0).
+        public static unsafe void DelegateEvent(Control obj, int type, Control hostWindow)
+        {
+            object proxy = GCHandle.FromIntPtr(NativeGlobals.g_pTangramCLRProxy->dwCLRProxy).Target;
+            proxy.GetType().GetField("m_hParentWnd").SetValue(proxy, hostWindow.Handle);
+            proxy.GetType().GetMethod("DelegateEvent").Invoke(proxy, new object[] { obj, type });
         }
 
         ToolStrip ToolbarStrip()
