@@ -41,6 +41,14 @@ namespace LyncPlus.Tests
         }
 
         [Fact]
+        public void CheckForUpdate_ComparesVersionsNumberByNumber()
+        {
+            Assert.True(Check(ServerXml.Replace("Name='2.1'", "Name='2.10'"), "2.9", out _, out _, out _));
+            Assert.True(Check(ServerXml.Replace("Name='2.1'", "Name='2.1.3'"), "2.1", out _, out _, out string version));
+            Assert.Equal("2.1.3", version);
+        }
+
+        [Fact]
         public void CheckForUpdate_NoMatchingIpOrMissingFileIsNoUpdate()
         {
             Assert.False(Check(ServerXml.Replace(@"^127\.0\.0\.1$", "^172\\."), "2.0", out Hashtable files, out _, out _));

@@ -78,6 +78,9 @@ namespace LyncPlus.Tests
                 "cellphonenumbers", "<cs><c>+8613800000001</c><c></c><c>13800000001</c></cs>",
                 "deptids", "<ds><d>D1</d><d>D1</d></ds>",
                 "deptnames", "<ns><n>HQ</n><n>HQ</n></ns>");
+            // an earlier department batch, still pending, with its own sender and content
+            string other = "a & b <c> " + Guid.NewGuid().ToString("N");
+            SmsBackgroundWorker.Common.SqlLiteHelper.AddSmsSendForDept("sip:xavier@example.com", "Xavier", other, "D9", "Nine", "", 0, Guid.NewGuid().ToString(), 1);
             Send(sms, text, "13900000009,13800000001");
             Assert.True(HostFixture.Logged("host: WriteInfo <div><font size='2' color='dimgray'>发送短信保存完成,其中 1 个联系人为空号码, 2 个重复号码,正在提交...</font></div> bg=FFFFFF"));
             Assert.True(HostFixture.PumpUntil(() => Find(sms, "btnSend").Enabled));
@@ -87,8 +90,13 @@ namespace LyncPlus.Tests
             Assert.True(HostFixture.Logged("host: WriteInfo <div><font size='2' color='dimgray'>短信提交完成!</font></div> bg=FFFFFF"));
             string server = TestPaths.ServerStore("sms");
             Assert.Contains("<ReceiveNo>13900000009</ReceiveNo>", server);
-            Assert.Contains("&lt;smsfordept&gt;&lt;deptid&gt;D1&lt;/deptid&gt;", server);
             Assert.Contains(text, server);
+            var store = new DataSet();
+            store.ReadXml(new StringReader(server));
+            var sent = store.Tables["SMSSendDeptList"].Rows.Cast<DataRow>().Select(r => { var x = new System.Xml.XmlDocument(); x.LoadXml(r["XMLValue"].ToString()); return x.SelectSingleNode("//deptid").InnerText + "|" + x.SelectSingleNode("//sendcontent").InnerText; }).ToList();
+            Assert.Contains("D1|" + text, sent);
+            Assert.Contains("D9|" + other, sent);
+            Assert.Equal("1", TestPaths.Query(Path.Combine(fx.DataDir, "LyncplusLocalData.tangram"), "select IsSend from SMSSendForDept where SendContent=?", other).Rows[0][0].ToString());
         }
 
         [Fact]

@@ -18,10 +18,18 @@ namespace LyncPlus.Tests
             Assert.False(File.Exists(file));
             Assert.Equal("old", File.ReadAllText(file + ".delete"));
 
+            // an update wrote a new file under the original name: the rollback puts the old one back
+            File.WriteAllText(file, "new");
             FileUtil.RecoveryFile(dir);
             Assert.Equal("old", File.ReadAllText(file));
             Assert.False(File.Exists(file + ".delete"));
             Assert.False(FileUtil.RenameFile(Path.Combine(dir, "missing.dll")));
+
+            // a read-only file is not backed up, and its write handle is not left open
+            File.SetAttributes(file, FileAttributes.ReadOnly);
+            Assert.False(FileUtil.RenameFile(file));
+            File.SetAttributes(file, FileAttributes.Normal);
+            using (new FileStream(file, FileMode.Open, FileAccess.Write)) { }
         }
 
         [Fact]

@@ -164,11 +164,13 @@ namespace AutoUpdate
                 Directory.CreateDirectory(downpath);
             string filePath = downpath + "/" + serverConfigFile;
             WebRequest webRequest = WebRequest.Create(UpdaterUrl);
-            WebResponse webResponse = webRequest.GetResponse();
-            if (webResponse.ContentLength > 0)
+            using (WebResponse webResponse = webRequest.GetResponse())
             {
-                WebClient wc = new WebClient();
-                wc.DownloadFile(UpdaterUrl, filePath);
+                if (webResponse.ContentLength > 0)
+                {
+                    WebClient wc = new WebClient();
+                    wc.DownloadFile(UpdaterUrl, filePath);
+                }
             }
         }
         /// <summary>
@@ -176,9 +178,17 @@ namespace AutoUpdate
         /// </summary>
         private bool CampareVersion(string server, string local)
         {
-            double serv = double.Parse(server);
-            double loca = double.Parse(local);
-            return serv > loca;
+            // Compared number by number, so 1.10 is newer than 1.9 and 1.2.3 newer than 1.2.
+            string[] serv = server.Split('.');
+            string[] loca = local.Split('.');
+            for (int i = 0; i < Math.Max(serv.Length, loca.Length); i++)
+            {
+                int s = i < serv.Length ? int.Parse(serv[i]) : 0;
+                int l = i < loca.Length ? int.Parse(loca[i]) : 0;
+                if (s != l)
+                    return s > l;
+            }
+            return false;
         }
     }
 }

@@ -99,15 +99,13 @@ namespace com.baidu.utilLibrary
         public static float GetSizeOnDisk(string fileName)
         {
             float size;
-            // Integer division truncates to whole KB before the float conversion, e.g. 5000 bytes
-            // gives 4.
-            size = (ReadFile(fileName).Length / 1024);
+            // A part KB counts as a whole one, e.g. 5000 bytes gives 5.
+            size = (float)Math.Ceiling(ReadFile(fileName).Length / 1024f);
             float remain;
             float maxSize;
-            // Pads up to a 4 KB multiple: 5 KB gives 8. An exact multiple such as 8 still gets a
-            // full extra 4, giving 12.
+            // Pads up to a 4 KB multiple: 5 KB gives 8; an exact multiple such as 8 stays 8.
             remain = size % 4;
-            maxSize = 4 - remain;
+            maxSize = remain == 0 ? 0 : 4 - remain;
             return (size + maxSize);
 
         }
@@ -129,8 +127,7 @@ namespace com.baidu.utilLibrary
             string[] fileNames = System.IO.Directory.GetFiles(sourcePath);
             for (int i = 0; i < fileNames.Length; i++)
             {
-                // Any name ending in "delete" matches, not only ".delete" extensions.
-                if (fileNames[i].EndsWith("delete"))
+                if (fileNames[i].EndsWith(".delete"))
                 {
                     File.Delete(fileNames[i]);
                 }
@@ -146,15 +143,15 @@ namespace com.baidu.utilLibrary
             string[] fileNames = System.IO.Directory.GetFiles(sourcePath);
             for (int i = 0; i < fileNames.Length; i++)
             {
-                if (fileNames[i].EndsWith("delete"))
+                if (fileNames[i].EndsWith(".delete"))
                 {
                     // Dropping the last extension restores the name, e.g. "a.dll.delete" becomes
                     // "a.dll".
                     int sourseNameIndex = fileNames[i].LastIndexOf('.');
                     string sourceName = fileNames[i].Substring(0, sourseNameIndex);
-                    // File.Copy without overwrite throws if the original name already exists
-                    // again.
-                    File.Copy(fileNames[i], sourceName);
+                    // The backup overwrites a file that an update has written under the original
+                    // name since.
+                    File.Copy(fileNames[i], sourceName, true);
                     File.Delete(fileNames[i]);
                 }
             }
@@ -184,11 +181,11 @@ namespace com.baidu.utilLibrary
                     // Opening for write fails on a read-only or locked file, which sends control
                     // to the catch and returns false.
                     FileStream fs = new FileStream(objPath, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write);
+                    // The stream is closed at once: File.Copy and File.Delete fail on the open
+                    // handle, and no path below may leave it open.
+                    fs.Close();
                     if ((directoryInfo.Attributes & FileAttributes.ReadOnly) == 0)
                     {
-                        // The stream must be closed before File.Copy and File.Delete, or both fail
-                        // on the open handle.
-                        fs.Close();
                         if (File.Exists(objPath + ".delete"))
                         {
                             File.Delete(objPath + ".delete");

@@ -45,16 +45,25 @@ namespace com.baidu.utilLibrary
             {
                 IPEndPoint endpoint = new IPEndPoint(address, port);
                 Socket tempSocket = new Socket(endpoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp); 
-                tempSocket.Connect(endpoint); 
+                try
+                {
+                    tempSocket.Connect(endpoint);
+                }
+                catch (SocketException)
+                {
+                    // An unreachable address falls through to the next one.
+                }
                 if (tempSocket.Connected) 
                 {
                     link = tempSocket;
                     break;
                 }
+                tempSocket.Close();
             }
             // If no address connects, link stays null and this line throws.
             EndPoint ContionedPoint = link.LocalEndPoint;
             IPAddress ip = ((IPEndPoint)ContionedPoint).Address;
+            link.Close();
             return ip.ToString();
         }
     }

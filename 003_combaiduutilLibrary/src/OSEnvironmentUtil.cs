@@ -32,8 +32,10 @@ namespace com.baidu.utilLibrary
             try
             {
                 // 根据注册表创建项
-                RegistryKey SubKey = Registry.LocalMachine.OpenSubKey("software\\microsoft\\windows\\currentversion\\app paths\\communicator.exe");
-                root = (string)SubKey.GetValue("path");
+                using (RegistryKey SubKey = Registry.LocalMachine.OpenSubKey("software\\microsoft\\windows\\currentversion\\app paths\\communicator.exe"))
+                {
+                    root = (string)SubKey.GetValue("path");
+                }
                 return true;
             }
             catch

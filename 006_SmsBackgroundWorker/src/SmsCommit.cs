@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using SmsBackgroundWorker.Common;
 using System.Data;
 using System.Text;
+using System.Security;
 using System.Web.Services;
 using System.Transactions;
 using SmsBackgroundWorker.SMS;
@@ -68,36 +69,46 @@ namespace SmsBackgroundWorker
                     new DataColumn("Spare2"),
                 });
 
-                    foreach (DataRow dr in dtSmsDeptListTmp.Rows)
+                    // One message goes out per send batch (TaskGroupTag): it lists every
+                    // ReceiveDeptNo of that batch, with the batch's sender, content and tag.
+                    List<string> taskGroupTags = new List<string>();
+                    foreach (DataRow first in dtSmsDeptListTmp.Rows)
                     {
-                        strDeptIdList += dr["ReceiveDeptNo"] + ",";
+                        if (taskGroupTags.Contains(first["TaskGroupTag"].ToString()))
+                            continue;
+                        taskGroupTags.Add(first["TaskGroupTag"].ToString());
+
+                        strDeptIdList = "";
+                        foreach (DataRow dr in dtSmsDeptListTmp.Rows)
+                        {
+                            if (dr["TaskGroupTag"].ToString() == first["TaskGroupTag"].ToString())
+                                strDeptIdList += dr["ReceiveDeptNo"] + ",";
+                        }
+                        // Drops the trailing comma, e.g. "D1,D2," becomes "D1,D2".
+                        strDeptIdList = strDeptIdList.Substring(0, strDeptIdList.Length - 1);
+
+                        //XML文本; values are escaped, so "&" or "<" in a content stays text
+                        xmlValueStr = new StringBuilder();
+                        xmlValueStr.Append("<smsfordept><deptid>");
+                        xmlValueStr.Append(SecurityElement.Escape(strDeptIdList));
+                        xmlValueStr.Append("</deptid><sendno>");
+                        xmlValueStr.Append(SecurityElement.Escape(first["SendNo"].ToString()));
+                        xmlValueStr.Append("</sendno><sendname>");
+                        xmlValueStr.Append(SecurityElement.Escape(first["SendName"].ToString()));
+                        xmlValueStr.Append("</sendname><sendcontent>");
+                        xmlValueStr.Append(SecurityElement.Escape(first["SendContent"].ToString()));
+                        xmlValueStr.Append("</sendcontent><taskgrouptag>");
+                        xmlValueStr.Append(SecurityElement.Escape(first["TaskGroupTag"].ToString()));
+                        xmlValueStr.Append("</taskgrouptag>");
+                        xmlValueStr.Append("</smsfordept>");
+
+                        dtSmsDeptList.Rows.Add(new object[]{
+                        "",
+                        xmlValueStr,
+                        1,
+                        "", "","",
+                    });
                     }
-                    // Drops the trailing comma, e.g. "D1,D2," becomes "D1,D2".
-                    strDeptIdList = strDeptIdList.Substring(0, strDeptIdList.Length - 1);
-
-                    //XML文本
-                    xmlValueStr = new StringBuilder();
-                    // All pending department rows go out as one message. Every ReceiveDeptNo is
-                    // listed, but sender, content and task tag come from the first row only.
-                    xmlValueStr.Append("<smsfordept><deptid>");
-                    xmlValueStr.Append(strDeptIdList);
-                    xmlValueStr.Append("</deptid><sendno>");
-                    xmlValueStr.Append(dtSmsDeptListTmp.Rows[0]["SendNo"]);
-                    xmlValueStr.Append("</sendno><sendname>");
-                    xmlValueStr.Append(dtSmsDeptListTmp.Rows[0]["SendName"]);
-                    xmlValueStr.Append("</sendname><sendcontent>");
-                    xmlValueStr.Append(dtSmsDeptListTmp.Rows[0]["SendContent"]);
-                    xmlValueStr.Append("</sendcontent><taskgrouptag>");
-                    xmlValueStr.Append(dtSmsDeptListTmp.Rows[0]["TaskGroupTag"]);
-                    xmlValueStr.Append("</taskgrouptag>");
-                    xmlValueStr.Append("</smsfordept>");
-
-                    dtSmsDeptList.Rows.Add(new object[]{
-                    "",
-                    xmlValueStr,
-                    1,
-                    "", "","",
-                });
                     #endregion
 
                     using (TransactionScope ts = new TransactionScope())

@@ -450,9 +450,8 @@ namespace SmsBackgroundWorker.Common
             }
             catch (Exception ex)
             {
-                // Failures come back as -1, never as an exception, so callers see an error only by
-                // testing the result.
-                return -1;
+                // A failure reaches the caller, which adds its own name to the message.
+                throw new Exception(ex.Message);
             }
             finally
             {
@@ -587,8 +586,8 @@ namespace SmsBackgroundWorker.Common
             }
             catch (Exception ex)
             {
-                // Any error yields an empty table, so a failure reads the same as no rows.
-                return new DataTable();
+                // A failure is not read as no rows: it reaches the caller.
+                throw new Exception(ex.Message);
             }
             finally
             {
@@ -684,7 +683,7 @@ namespace SmsBackgroundWorker.Common
                     new SQLiteParameter("@ReceiveTime", ReceiveTime),
                 };
 
-                // GetDataSet swallows errors, so a failed lookup returns false.
+                // A failed lookup throws rather than returning false.
                 DataTable dt = GetDataSet(sql, parameters);
                 if (dt.Rows.Count > 0)
                 {
@@ -700,7 +699,7 @@ namespace SmsBackgroundWorker.Common
             finally
             {
                 //关闭连接
-                _connection.Close();
+                connectionhistory.Close();
             }
         }
 
