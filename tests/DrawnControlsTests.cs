@@ -53,6 +53,15 @@ namespace LyncPlus.Tests
                     Color back = button.MyBackColor;
                     Near(Color.FromArgb(back.R * 230 / 255, back.G * 230 / 255, (back.B * 230 + 255 * 25) / 255), b.GetPixel(6, 6), 3);
                 }
+                // a repaint with the mouse still in the button keeps the hover look
+                button.Invalidate();
+                using (Bitmap b = Shot(button))
+                {
+                    Near(button.MyBackColor, b.GetPixel(6, 6));
+                    bool text = false;
+                    for (int x = 20; x < 60; x++) text |= b.GetPixel(x, 15).R > 200 && b.GetPixel(x, 15).G < 90;
+                    Assert.True(text);
+                }
 
                 using (Bitmap b = Shot(date))
                 {
@@ -79,6 +88,14 @@ namespace LyncPlus.Tests
                     Near(Color.White, b.GetPixel(17, 17));
                     Near(Color.White, b.GetPixel(14, 20));
                     Assert.NotEqual(Color.White.ToArgb(), b.GetPixel(13, 17).ToArgb());
+                }
+                // so does the paging button: its bar and arrow are drawn again
+                Module1.SendMessageW((int)next.Handle, 0x0201, 1, 0);
+                next.Invalidate();
+                using (Bitmap b = Shot(next))
+                {
+                    Near(Color.FromArgb(120, 120, 120), b.GetPixel(2, 20));
+                    Near(Color.White, b.GetPixel(13, 17));
                 }
                 Assert.Equal(0, W32Bridge.OpenDCs);
             }

@@ -19,7 +19,7 @@ namespace LyncPlus.Tests
         public void OfflineMessages_AreStoredOnceEach_UnderTheGroupOfThePair()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
-            string payload = "<Sender Sip=\"ann" + tag + "@example.com\" Name=\"Ann\">2026-12-01 09:00:00|hi " + tag + End +
+            string payload = "<Sender Sip=\"ann" + tag + "@example.com\" Name=\"Ann\">2026-12-01 09:00:00|hi " + tag + End + "not a time|skipped" + End +
                 "2026-12-01 09:01:00|AE7A0F03EE36499cA2DCFE9B9B3A92D2there " + tag + End + "/</Sender>" +
                 "<Sender Sip=\"ben" + tag + "@example.com\" Name=\"Ben\">2026-12-01 10:00:00|yo " + tag + End + "</Sender>";
             LyncCLRConnector.AsynAction("SaveOfflineMsg|" + payload, fx.Host.Main.Toolbar.Handle);

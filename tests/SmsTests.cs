@@ -76,25 +76,25 @@ namespace LyncPlus.Tests
                 "isorg", "1",
                 "sips", "<sips><sip>sip:alice@example.com</sip><sip>sip:bob@example.com</sip><sip>sip:carol@example.com</sip></sips>",
                 "cellphonenumbers", "<cs><c>+8613800000001</c><c></c><c>13800000001</c></cs>",
-                "deptids", "<ds><d>D1</d><d>D1</d></ds>",
-                "deptnames", "<ns><n>HQ</n><n>HQ</n></ns>");
+                "deptids", "<ds><d>D12</d><d>D1</d><d>D1</d></ds>",
+                "deptnames", "<ns><n>Lab</n><n>HQ</n><n>HQ</n></ns>");
             // an earlier department batch, still pending, with its own sender and content
-            string other = "a & b <c> " + Guid.NewGuid().ToString("N");
+            string other = "a & b <c> " + text;
             SmsBackgroundWorker.Common.SqlLiteHelper.AddSmsSendForDept("sip:xavier@example.com", "Xavier", other, "D9", "Nine", "", 0, Guid.NewGuid().ToString(), 1);
             Send(sms, text, "13900000009,13800000001");
             Assert.True(HostFixture.Logged("host: WriteInfo <div><font size='2' color='dimgray'>发送短信保存完成,其中 1 个联系人为空号码, 2 个重复号码,正在提交...</font></div> bg=FFFFFF"));
             Assert.True(HostFixture.PumpUntil(() => Find(sms, "btnSend").Enabled));
             Assert.Equal("13800000001|alice@example.com|1,13900000009||1",
                 string.Join(",", TestPaths.Query(Path.Combine(fx.DataDir, "LyncplusLocalData.tangram"), "select ReceiveNo, ReceiveName, IsSend from SMSSend2 where SendContent=? order by ReceiveNo", text).Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray))));
-            Assert.Equal("D1|HQ|1", string.Join(",", TestPaths.Query(Path.Combine(fx.DataDir, "LyncplusLocalData.tangram"), "select ReceiveDeptNo, ReceiveDeptName, IsSend from SMSSendForDept where SendContent=?", text).Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray))));
+            Assert.Equal("D1|HQ|1,D12|Lab|1", string.Join(",", TestPaths.Query(Path.Combine(fx.DataDir, "LyncplusLocalData.tangram"), "select ReceiveDeptNo, ReceiveDeptName, IsSend from SMSSendForDept where SendContent=? order by ReceiveDeptNo", text).Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray))));
             Assert.True(HostFixture.Logged("host: WriteInfo <div><font size='2' color='dimgray'>短信提交完成!</font></div> bg=FFFFFF"));
             string server = TestPaths.ServerStore("sms");
             Assert.Contains("<ReceiveNo>13900000009</ReceiveNo>", server);
             Assert.Contains(text, server);
             var store = new DataSet();
             store.ReadXml(new StringReader(server));
-            var sent = store.Tables["SMSSendDeptList"].Rows.Cast<DataRow>().Select(r => { var x = new System.Xml.XmlDocument(); x.LoadXml(r["XMLValue"].ToString()); return x.SelectSingleNode("//deptid").InnerText + "|" + x.SelectSingleNode("//sendcontent").InnerText; }).ToList();
-            Assert.Contains("D1|" + text, sent);
+            var sent = store.Tables["SMSSendDeptList"].Rows.Cast<DataRow>().Where(r => r["XMLValue"].ToString().Contains(text)).Select(r => { var x = new System.Xml.XmlDocument(); x.LoadXml(r["XMLValue"].ToString()); return x.SelectSingleNode("//deptid").InnerText + "|" + x.SelectSingleNode("//sendcontent").InnerText; }).ToList();
+            Assert.Contains("D12,D1|" + text, sent);
             Assert.Contains("D9|" + other, sent);
             Assert.Equal("1", TestPaths.Query(Path.Combine(fx.DataDir, "LyncplusLocalData.tangram"), "select IsSend from SMSSendForDept where SendContent=?", other).Rows[0][0].ToString());
         }

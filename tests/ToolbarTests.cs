@@ -147,9 +147,12 @@ namespace LyncPlus.Tests
             try
             {
                 TestPaths.Query(HistoryDb, "drop table IMHistoryRecord; create table IMHistoryRecord(groupID Nvarchar(40),sip NVARCHAR(30),dispname NVARCHAR(20),Contents NVARCHAR(2000),TxtContents NVARCHAR(2000),Subject NVARCHAR(100),ReceiveTime DATETIME, MessageType INT);" +
-                    "insert into IMHistoryRecord values(?,?,?,?,?,'',datetime('now'),0)", group, "sip:o", "O", "<DIV>it's old</DIV>", "it's old");
+                    "insert into IMHistoryRecord values(?,?,?,?,?,'','2026-12-01 09:00:00',0);" +
+                    "insert into IMHistoryRecord values(?,'sip:o','O','','no type','','2026-12-01 09:01:00',NULL)", group, "sip:o", "O", "<DIV>it's old</DIV>", "it's old", group);
                 toolbar.IMHistoryRecordReady();
-                Assert.Equal("it's old", TestPaths.Query(HistoryDb, "select TxtContents from IMHistoryRecord where groupID=? and IMID is not null", group).Rows[0][0]);
+                DataTable moved = TestPaths.Query(HistoryDb, "select TxtContents, ReceiveTime from IMHistoryRecord where groupID=? and IMID is not null order by ReceiveTime", group);
+                Assert.Equal("it's old|no type", string.Join("|", moved.Rows.Cast<DataRow>().Select(r => r[0])));
+                Assert.Equal(new DateTime(2026, 12, 1, 9, 0, 0), moved.Rows[0][1]);
                 Assert.Equal(0L, TestPaths.Query(HistoryDb, "select count(*) from sqlite_master where name='orgIMHistoryRecord'").Rows[0][0]);
                 Assert.Equal(new[] { "invoke from ProxyCtrl" }, seen);
                 Assert.False(ProxyCtrl.IsHistoryRecordUpdate);

@@ -640,6 +640,7 @@ namespace LyncplusProxy
 
                         DBHelper.ExecuteCommand(SQL_Subject, param_Subject); ;
                     }
+                    reader.Close();
                 }
                 #endregion
 
@@ -993,15 +994,18 @@ namespace LyncplusProxy
                     string strSqlInsert =
                         "insert into IMHistoryRecord (groupID,sip,dispname,Contents,TxtContents,Subject,ReceiveTime,MessageType) values('{0}','{1}','{2}','{3}','{4}','{5}','{6}',{7})";
                     // Values are spliced into SQL literals, so each single quote is doubled to
-                    // keep it inside its string. MessageType goes in unquoted as an integer, and a
-                    // non-numeric value throws here, which ends in return code 3.
+                    // keep it inside its string. ReceiveTime is written in the ISO form that SQLite
+                    // reads back as a date, whatever the culture. MessageType goes in unquoted as an
+                    // integer, NULL when it has none; a non-numeric value throws here, which ends in
+                    // return code 3.
                     strSqlInsert = string.Format(strSqlInsert, (row["groupID"].ToString()).Replace("'", "''"),
                                                  (row["sip"].ToString()).Replace("'", "''"),
                                                  (row["dispname"].ToString()).Replace("'", "''"),
                                                  (row["Contents"].ToString()).Replace("'", "''"),
                                                  (row["TxtContents"].ToString()).Replace("'", "''"),
                                                  (row["Subject"].ToString()).Replace("'", "''"),
-                                                 (row["ReceiveTime"].ToString()).Replace("'", "''"), Int32.Parse(row["MessageType"].ToString()));
+                                                 (row["ReceiveTime"] is DateTime ? ((DateTime)row["ReceiveTime"]).ToString("yyyy-MM-dd HH:mm:ss.FFFFFFF", System.Globalization.CultureInfo.InvariantCulture) : row["ReceiveTime"].ToString()).Replace("'", "''"),
+                                                 row["MessageType"] is DBNull ? "NULL" : Int32.Parse(row["MessageType"].ToString()).ToString());
                     sbTable.Append(strSqlInsert);
                     sbTable.Append(";");
                     // Statements are sent in batches of up to 100, joined by ';', and the last

@@ -100,8 +100,7 @@ namespace LyncplusProxy
             m_rect = new Rectangle(0, 0, Width, Height);
 
             #region WM_PAINT = 0x000F ，重绘
-            // While the mouse is inside the control, no branch here matches; hover and press only
-            // draw from their own messages.
+            // Inside the control a repaint keeps the hover look, or the pressed look while down.
             if (m.Msg == 0x000F)
             {
                 base.WndProc(ref m);
@@ -109,12 +108,12 @@ namespace LyncplusProxy
                 {
                     defaultAction(ref m);
                 }
-                else if (!isDown && !isMouseInControl)
+                else if (!isDown && isMouseInControl)
                 {
                     HoverAction(ref m);
                 }
 
-                else if (isDown && !isMouseInControl)
+                else if (isDown && isMouseInControl)
                 {
                     MouseDownAction(ref m);
                 }
@@ -124,8 +123,8 @@ namespace LyncplusProxy
             #region WM_MOUSEHOVER = 0x02A1, 鼠标滑入
             else if (m.Msg == 0x02A1)
             {
-                // WM_MOUSEHOVER arrives only after hover tracking has been requested; nothing
-                // shown here requests it.
+                // WM_MOUSEHOVER arrives once hover tracking has been requested, which the base
+                // handling of WM_MOUSEMOVE does.
                 isMouseInControl = true;
                 base.WndProc(ref m);
                 HoverAction(ref m);
@@ -165,8 +164,8 @@ namespace LyncplusProxy
             #region WM_MOUSEMOVE = 0x0200 不处理
             else if (m.Msg == 0x0200)
             {
-                // Returning skips the base call, so MouseMove is never raised for this control.
-                return;
+                // The base handling asks for the hover and leave messages handled above.
+                base.WndProc(ref m);
             }
 
             #endregion WM_MOUSEMOVE = 0x0200 不处理
@@ -179,12 +178,12 @@ namespace LyncplusProxy
                 {
                     defaultAction(ref m);
                 }
-                else if (!isDown && !isMouseInControl)
+                else if (!isDown && isMouseInControl)
                 {
                     HoverAction(ref m);
                 }
 
-                else if (isDown && !isMouseInControl)
+                else if (isDown && isMouseInControl)
                 {
                     MouseDownAction(ref m);
                 }

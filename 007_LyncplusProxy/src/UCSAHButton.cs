@@ -76,14 +76,14 @@ namespace LyncplusProxy
 
             //渐变上半部分
             Rectangle rect = new Rectangle(P1.X, P1.Y, m_rect.Width, iLineHigh);
-            Point p1 = P2;
+            Point p1 = P1;
             Point p2 = new Point(P3.X, P3.Y);
             LinearGradientBrush b = new LinearGradientBrush(p1, p2, this.MyBackColor, this.MyForeColor);
             g.FillRectangle(b, rect);
 
             //渐变下半部分
             Rectangle rect1 = new Rectangle(P3.X, P3.Y, m_rect.Width, iLineHigh);
-            Point p3 = P5;
+            Point p3 = new Point(X1, P5.Y);
             Point p4 = new Point(P3.X, P3.Y);
             LinearGradientBrush b1 = new LinearGradientBrush(p3, p4, this.MyBackColor, this.MyForeColor);
             g.FillRectangle(b1, rect1);
@@ -233,8 +233,7 @@ namespace LyncplusProxy
             m_rect = new Rectangle(0, 0, Width, Height);
 
             #region WM_PAINT = 0x000F ，重绘
-            // Only the first branch can run here, because each later branch also requires the
-            // mouse to be outside the control.
+            // Inside the control a repaint keeps the hover look, or the pressed look while down.
             if (m.Msg == 0x000F)
             {
                 base.WndProc(ref m);
@@ -242,12 +241,12 @@ namespace LyncplusProxy
                 {
                     defaultAction(ref m);
                 }
-                else if (!isDown && !isMouseInControl)
+                else if (!isDown && isMouseInControl)
                 {
                     HoverAction(ref m);
                 }
 
-                else if (isDown && !isMouseInControl)
+                else if (isDown && isMouseInControl)
                 {
                     MouseDownAction(ref m);
                 }
@@ -297,9 +296,8 @@ namespace LyncplusProxy
             #region WM_MOUSEMOVE = 0x0200 不处理
             else if (m.Msg == 0x0200)
             {
-                // Returning without calling base means MouseMove events never reach this control's
-                // handlers.
-                return;
+                // The base handling asks for the hover and leave messages handled above.
+                base.WndProc(ref m);
             }
 
             #endregion WM_MOUSEMOVE = 0x0200 不处理
@@ -312,12 +310,12 @@ namespace LyncplusProxy
                 {
                     defaultAction(ref m);
                 }
-                else if (!isDown && !isMouseInControl)
+                else if (!isDown && isMouseInControl)
                 {
                     HoverAction(ref m);
                 }
 
-                else if (isDown && !isMouseInControl)
+                else if (isDown && isMouseInControl)
                 {
                     MouseDownAction(ref m);
                 }

@@ -81,13 +81,13 @@ namespace LyncplusProxy
 
         private void VersionFrm_FormClosing(object sender, FormClosingEventArgs e)
         {
+            // A user close disposes the form and cancels the close; any other close reason
+            // (shutdown, owner or application exit) closes it as usual.
             if (e.CloseReason == CloseReason.UserClosing)
             {
                 this.Dispose();
+                e.Cancel = true;
             }
-            // Every close is cancelled. A user close disposes the form first. Any other close
-            // reason leaves it open.
-            e.Cancel = true;
         }
     }
 }

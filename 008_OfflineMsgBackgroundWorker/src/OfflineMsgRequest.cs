@@ -54,24 +54,31 @@ namespace OfflineMsgBackgroundWorker
                             // after the last marker is ignored.
                             while (userInput.IndexOf("F45F0CED69894fc3B6CB25B797950F29") > -1)
                             {
-                                string date = userInput.Substring(0, userInput.IndexOf("|"));
-                                // DateTime.Parse uses the current culture, and an unparsable
-                                // timestamp throws out of every loop, so the rest of the payload
-                                // is lost.
-                                DateTime dttime = DateTime.Parse(date);
-                                date = dttime.ToString("yyyy-MM-dd HH:mm:ss");
-
-                                string Content = userInput.Substring(userInput.IndexOf("|") + 1, userInput.IndexOf("F45F0CED69894fc3B6CB25B797950F29") - userInput.IndexOf("|") - 1);
-                                string groupid = string.Empty;
-
-
-                                groupid = ReturnGruopID(userName, dtReceiver.Rows[0]["Sip"].ToString(), userDisplayName, dtReceiver.Rows[0]["Name"].ToString());
-                                // The duplicate check uses sender, content and the timestamp
-                                // normalized to seconds, so a payload delivered twice stores each
-                                // message once.
-                                if (!SqlLiteHelper.IsExistMsg("sip:" + dtReceiver.Rows[0]["Sip"].ToString(), Content, date))
+                                try
                                 {
-                                    SqlLiteHelper.InsertOfflineMsg(groupid, "sip:" + dtReceiver.Rows[0]["Sip"].ToString(), dtReceiver.Rows[0]["Name"].ToString(), Content, Content, "", dttime, 1);
+                                    string date = userInput.Substring(0, userInput.IndexOf("|"));
+                                    // DateTime.Parse uses the current culture; an unparsable
+                                    // timestamp skips this message only.
+                                    DateTime dttime = DateTime.Parse(date);
+                                    date = dttime.ToString("yyyy-MM-dd HH:mm:ss");
+
+                                    string Content = userInput.Substring(userInput.IndexOf("|") + 1, userInput.IndexOf("F45F0CED69894fc3B6CB25B797950F29") - userInput.IndexOf("|") - 1);
+                                    string groupid = string.Empty;
+
+
+                                    groupid = ReturnGruopID(userName, dtReceiver.Rows[0]["Sip"].ToString(), userDisplayName, dtReceiver.Rows[0]["Name"].ToString());
+                                    // The duplicate check uses sender, content and the timestamp
+                                    // normalized to seconds, so a payload delivered twice stores each
+                                    // message once.
+                                    if (!SqlLiteHelper.IsExistMsg("sip:" + dtReceiver.Rows[0]["Sip"].ToString(), Content, date))
+                                    {
+                                        SqlLiteHelper.InsertOfflineMsg(groupid, "sip:" + dtReceiver.Rows[0]["Sip"].ToString(), dtReceiver.Rows[0]["Name"].ToString(), Content, Content, "", dttime, 1);
+                                    }
+                                }
+                                catch (Exception)
+                                {
+                                    // A message that cannot be read is skipped; the rest of the
+                                    // payload is still stored.
                                 }
                                 userInput = userInput.Substring(userInput.IndexOf("F45F0CED69894fc3B6CB25B797950F29") + "F45F0CED69894fc3B6CB25B797950F29".Length);
                                 j++;

@@ -79,7 +79,7 @@ namespace OfflineMsgBackgroundWorker.Common
                     }
 
                     //是否已存在
-                    if (telExists.Contains(telPhoneNumber))
+                    if ((telExists + ",").Contains("," + telPhoneNumber + ","))
                     {
                         repeatTelCount++;
                         continue;
@@ -97,7 +97,7 @@ namespace OfflineMsgBackgroundWorker.Common
                     if (!string.IsNullOrEmpty(telphoneStr))
                     {
                         //是否已存在
-                        if (telExists.Contains(telphoneStr))
+                        if ((telExists + ",").Contains("," + telphoneStr + ","))
                         {
                             repeatTelCount++;
                             continue;
@@ -130,9 +130,8 @@ namespace OfflineMsgBackgroundWorker.Common
                 for (int i = 0; i < dtDept.Rows.Count; i++)
                 {
                     departId = dtDept.Rows[i]["deptid"].ToString();
-                    // Department ids use the same substring duplicate test, so an id contained in
-                    // an earlier one is skipped.
-                    if (telExists.Contains(departId)) continue;
+                    // Whole ids are compared, as for the numbers, so "1" is no repeat of "12".
+                    if ((telExists + ",").Contains("," + departId + ",")) continue;
                     SqlLiteHelper.AddSmsSendForDept(sendNo, sendNo, sendContent, departId,
                               dtDept.Rows[i]["deptname"].ToString(), "", 0, batchNo, 1);
                     telExists = telExists + "," + departId;
