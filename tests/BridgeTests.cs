@@ -124,6 +124,10 @@ namespace LyncPlus.Tests
             fx.Host.Run("button Picture");
             Assert.True(HostFixture.Logged("host: History 200"));
             Assert.True(HostFixture.Logged("host: Command 16002"));
+            // a conversation control whose window the client cannot give: the buttons do nothing
+            ToolStrip lone = (ToolStrip)new LyncPlus.LyncplusConversationCtrl().Controls[0];
+            lone.Items["HistoryButton"].PerformClick();
+            lone.Items["PictureButton"].PerformClick();
             fx.Host.Run("contactinfo <Contact>bob</Contact>");
             Assert.True(HostFixture.Logged("contactinfo read back: <Contact>bob</Contact>"));
             fx.Host.Conv.ContactInfo = "";

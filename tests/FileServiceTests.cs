@@ -67,6 +67,18 @@ namespace LyncPlus.Tests
             string stored = Path.Combine(TestPaths.RepoRoot, "stubs/Servers/App_Data");
             Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(Path.Combine(stored, "uploads/file/sip_tester@example.com/report.txt")));
             Assert.Equal(File.ReadAllBytes(picture), File.ReadAllBytes(Path.Combine(stored, "uploads/photo/sip_tester@example.com/face.png")));
+
+            // two uploads started one after the other each send their own body
+            string one = Path.Combine(dir, "one.txt"), two = Path.Combine(dir, "two.txt");
+            File.WriteAllText(one, "one " + Guid.NewGuid());
+            File.WriteAllText(two, "two " + Guid.NewGuid());
+            int done = 0;
+            svc.OnHasComplete += p => System.Threading.Interlocked.Increment(ref done);
+            svc.UpLoadFile(one, "sip:tester@example.com");
+            svc.UpLoadFile(two, "sip:tester@example.com");
+            Assert.True(HostFixture.PumpUntil(() => done == 2));
+            Assert.Equal(File.ReadAllText(one), File.ReadAllText(Path.Combine(stored, "uploads/file/sip_tester@example.com/one.txt")));
+            Assert.Equal(File.ReadAllText(two), File.ReadAllText(Path.Combine(stored, "uploads/file/sip_tester@example.com/two.txt")));
         }
 
         [Fact]
@@ -80,6 +92,8 @@ namespace LyncPlus.Tests
             Upload(svc, ok, out _);
             string path = svc.FilePathAtServer;
             Upload(svc, noDot, out _);
+            Assert.Equal(path, svc.FilePathAtServer);
+            Upload(svc, Path.Combine(dir, "missing.txt"), out _);
             Assert.Equal(path, svc.FilePathAtServer);
 
             IntPtr saved = NativeGlobals.g_pTangramCLRProxy->dwTangramFile_SearAddress;

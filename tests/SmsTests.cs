@@ -66,6 +66,12 @@ namespace LyncPlus.Tests
             Send(sms, "text", "138x");
             Assert.Equal(closed + 1, NativeHost.Log.Count(l => l == "closing MessageBoxForm: 短信提示"));
             Assert.True(Find(sms, "btnSend").Enabled);
+
+            // receiver data that cannot be read: the error is shown and the button comes back
+            sms = NewSms(null, "isorg", "1", "sips", "<sips><sip>sip:x@example.com</sip></sips>", "cellphonenumbers", "<cs><c>1</c></cs>", "deptids", "<bad");
+            HostApp.CloseLater("MessageBoxForm", 300);
+            Send(sms, "text", "");
+            Assert.True(Find(sms, "btnSend").Enabled);
         }
 
         [Fact]

@@ -19,7 +19,9 @@ namespace TangramCLR
         private string m_strFilePathAtServer;
         private string m_strPhotoFilePathAtServer;
         private string m_strSips;
-        private HttpWebRequest httpWebRequest;
+        // One request for each pool thread, so two uploads running at once do not share one.
+        [ThreadStatic]
+        private static HttpWebRequest httpWebRequest;
 
         ////////////////////////////////////////
         // delegate
@@ -206,25 +208,26 @@ namespace TangramCLR
             if (m_nType == 0)
             {
                 // URI is server address + upload page + query with the file name and user ID,
-                // inserted as given.
+                // each escaped for the query string.
                 tempUri = string.Format("{0}{1}?UpLoad={2}&ID={3}",
                     Marshal.PtrToStringUni((IntPtr)NativeGlobals.g_pTangramCLRProxy->dwTangramFile_SearAddress),
                     Marshal.PtrToStringUni((IntPtr)NativeGlobals.g_pTangramCLRProxy->dwTangramFile_UpLoadPage),
-                    Path.GetFileName(filePathAtClient),
-                    userID);
+                    Uri.EscapeDataString(Path.GetFileName(filePathAtClient)),
+                    Uri.EscapeDataString(userID));
             }
             else
             {
                 tempUri = string.Format("{0}{1}?UpLoad={2}&ID={3}",
                     Marshal.PtrToStringUni((IntPtr)NativeGlobals.g_pTangramCLRProxy->dwTangramPhoto_ServerAddress),
                     Marshal.PtrToStringUni((IntPtr)NativeGlobals.g_pTangramCLRProxy->dwTangramPhoto_UpLoadPage),
-                    Path.GetFileName(filePathAtClient),
-                    userID); 
+                    Uri.EscapeDataString(Path.GetFileName(filePathAtClient)),
+                    Uri.EscapeDataString(userID)); 
             }
                     
                 string outUri = tempUri;
             
-            // Kept in a field because ReadFile and Method use the request after this returns.
+            // Kept in a field because ReadFile and Method use the request after this returns, on
+            // this same thread.
             httpWebRequest = (HttpWebRequest)WebRequest.Create(new Uri(outUri));
             httpWebRequest.ContentType = contentType;
             httpWebRequest.Method = "POST";
@@ -300,6 +303,8 @@ namespace TangramCLR
             catch (Exception e)
             {
                 SetErrorMessage(e, "文件传输出错！");
+                // No request goes out without the file's body: Method keeps the earlier path.
+                throw;
             }
             finally
             {
@@ -337,7 +342,10 @@ namespace TangramCLR
                 {
                     this.FilePathAtServer = result;
                 }
-                this.FilePathAtServer = this.BuildResultString(httpWebResponse);
+                else
+                {
+                    this.FilePathAtServer = this.BuildResultString(httpWebResponse);
+                }
             }
             catch (WebException localWebException)
             {

@@ -108,26 +108,23 @@ namespace TangramCLR
         {
             System.Boolean bTrue = true;
             Form pForm = (Form)sender;
-            // Closing an owned form removes it from OwnedForms, so index 0 is always the next one.
-            // The array is read again on every pass.
+            // Each owned form is asked to close once; one whose FormClosing cancels stays open.
             if (pForm.OwnedForms.Length > 0)
             {
-                do
+                foreach (Form pOwned in pForm.OwnedForms)
                 {
-                    pForm.OwnedForms[0].Close();
+                    pOwned.Close();
                 }
-                while (pForm.OwnedForms.Length > 0);
             }
             if (pForm.IsMdiContainer == true)
             {
                 // MDI children are closed the same way before the style is reset.
                 if (pForm.MdiChildren.Length > 0)
                 {
-                    do
+                    foreach (Form pChild in pForm.MdiChildren)
                     {
-                        pForm.MdiChildren[0].Close();
+                        pChild.Close();
                     }
-                    while (pForm.MdiChildren.Length > 0);
                 }
             }
             IntPtr pHandle = pForm.Handle;

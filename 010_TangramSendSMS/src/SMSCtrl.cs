@@ -63,8 +63,8 @@ namespace TangramSendSMS
         {
             try
             {
-                // The button stays disabled from here on. Each early return re-enables it, but a
-                // successful save leaves it disabled until AsynNotify reports "" or "Err".
+                // The button stays disabled from here on. Each early return and an error re-enable
+                // it, but a successful save leaves it disabled until AsynNotify reports "" or "Err".
                 btnSend.Enabled = false;
                 if (string.IsNullOrEmpty(txtSMSContent.Text.Trim()))
                 {
@@ -154,6 +154,7 @@ namespace TangramSendSMS
             catch (Exception ex)
             {
                 MessageBox.Show("StackTrace:" + ex.StackTrace + ",Msg:" + ex.Message);
+                btnSend.Enabled = true;
             }
         }
 

@@ -77,7 +77,7 @@ public partial class LyncplusConversationCtrl : System.Windows.Forms.UserControl
             return m_pHostLocalHistoryCtrl;
         }
         set {
-            if (m_pHostLocalHistoryCtrl != null)
+            if (m_pHostLocalHistoryCtrl != value)
                 m_pHostLocalHistoryCtrl = value;
         }
     }
@@ -89,15 +89,22 @@ public partial class LyncplusConversationCtrl : System.Windows.Forms.UserControl
 
     private void HistoryButton_Click (object sender, System.EventArgs e)
      {
+         // No conversation window (the client or automation failed): nothing to send to.
+         ConversationWindow window = ConversationWin;
+         if (window == null)
+             return;
          // The window handle is narrowed to int because SendMessageW takes an int handle here.
-         IntPtr hWnd = ConversationWin.Handle;
+         IntPtr hWnd = window.Handle;
          Module1.SendMessageW((int)hWnd.ToInt64(), 17493, 0,200);
      }
 
 
     private void PictureButton_Click (object sender, System.EventArgs e)
      {
-         IntPtr hWnd = ConversationWin.Handle;
+         ConversationWindow window = ConversationWin;
+         if (window == null)
+             return;
+         IntPtr hWnd = window.Handle;
          // 0x0111 is WM_COMMAND. The command id goes in wParam, and the call blocks until the
          // conversation window has handled it.
          Module1.SendMessageW((int)hWnd.ToInt64(), 0x0111, 16002, 0);
@@ -105,7 +112,10 @@ public partial class LyncplusConversationCtrl : System.Windows.Forms.UserControl
 
     private void ScreenClipButton_Click (object sender, System.EventArgs e)
      {
-         IntPtr hWnd = ConversationWin.Handle;
+         ConversationWindow window = ConversationWin;
+         if (window == null)
+             return;
+         IntPtr hWnd = window.Handle;
          // WM_COMMAND with the client's screen clip command, as the picture button does.
          Module1.SendMessageW((int)hWnd.ToInt64(), 0x0111, 16001, 0);
      }

@@ -483,16 +483,13 @@ namespace TangramSendSMS.Common
                 }
                 SQLiteCommand cmd = new SQLiteCommand(sql, _connection);
                 cmd.Parameters.AddRange(values);
-                // The return value is the affected row count; any failure, including a bad
-                // statement or parameter, is swallowed and reported as -1, so callers that ignore
-                // the result will not notice a lost insert or update.
+                // The return value is the affected row count.
                 return cmd.ExecuteNonQuery();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // Errors never propagate from here, so the try/catch blocks in the Add and Update
-                // methods only see failures raised before this call.
-                return -1;
+                // A failure reaches the Add and Update methods, which add their own name to it.
+                throw new Exception(ex.Message);
             }
             finally
             {
@@ -632,13 +629,13 @@ namespace TangramSendSMS.Common
                 cmd.Parameters.AddRange(values);
                 SQLiteDataAdapter adapter = new SQLiteDataAdapter(cmd);
                 adapter.Fill(ds);
-                // Returns only the first result table; any failure, including a missing table,
-                // yields an empty DataTable rather than an exception.
+                // Returns only the first result table; a failure, such as a missing table, is not
+                // read as no rows: it reaches the caller.
                 return ds.Tables[0];
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                return new DataTable();
+                throw new Exception(ex.Message);
             }
             finally
             {
@@ -730,8 +727,7 @@ namespace TangramSendSMS.Common
                     new SQLiteParameter("@sip", sip),
                     new SQLiteParameter("@Contents", content),
                     new SQLiteParameter("@ReceiveTime", ReceiveTime));
-                // GetDataSet returns an empty table on error, so a failed query reports the
-                // message as not present.
+                // A failed query throws rather than reporting the message as not present.
                 if (dt.Rows.Count > 0)
                 {
                     isExist = true;
@@ -744,9 +740,7 @@ namespace TangramSendSMS.Common
             }
             finally
             {
-                // This closes the send-queue connection, not the history one; GetDataSet has
-                // already closed the history connection.
-                _connection.Close();
+                connectionhistory.Close();
             }
         }
         #endregion
