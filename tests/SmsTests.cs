@@ -117,7 +117,7 @@ namespace LyncPlus.Tests
         }
 
         [Fact]
-        public void AFailingUpload_LeavesTheRowsUnsent_AndSaysItFailed()
+        public void AFailingUploadOrLocalSave_LeavesTheRowsUnsent_AndSaysItFailed()
         {
             string text = "down " + Guid.NewGuid().ToString("N");
             SMSCtrl sms = NewSms("http://127.0.0.1:9/SendSMSSvc.asmx", "isorg", "1", "sips", "<sips><sip>sip:erin@example.com</sip></sips>", "cellphonenumbers", "<cs><c>13600000005</c></cs>");
@@ -126,6 +126,13 @@ namespace LyncPlus.Tests
             Assert.True(HostFixture.PumpUntil(() => NativeHost.Log.Count(l => l.Contains("短信提交失败!")) > failed));
             Assert.True(Find(sms, "btnSend").Enabled);
             Assert.Equal("0", TestPaths.Query(Path.Combine(fx.DataDir, "LyncplusLocalData.tangram"), "select IsSend from SMSSend2 where SendContent=?", text).Rows[0][0].ToString());
+
+            // a row that cannot be stored is reported, not taken as saved
+            TestPaths.Query(Path.Combine(fx.DataDir, "LyncplusLocalData.tangram"), "alter table SMSSend2 rename to SMSSendAway");
+            try { Send(sms, "unsaved " + text, ""); }
+            finally { TestPaths.Query(Path.Combine(fx.DataDir, "LyncplusLocalData.tangram"), "alter table SMSSendAway rename to SMSSend2"); }
+            Assert.Contains(NativeHost.Log, l => l.Contains("写入本地文件失败"));
+            Assert.True(Find(sms, "btnSend").Enabled);
         }
     }
 }
