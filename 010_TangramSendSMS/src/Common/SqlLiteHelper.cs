@@ -521,7 +521,7 @@ namespace TangramSendSMS.Common
             }
             catch (Exception)
             {
-                // As with ExecuteCommand, failures become -1 rather than exceptions, so callers
+                // Unlike ExecuteCommand, failures become -1 rather than exceptions, so callers
                 // into the history file must check the result to detect a failed write.
                 return -1;
             }
