@@ -74,14 +74,15 @@ namespace SmsBackgroundWorker
                     List<string> taskGroupTags = new List<string>();
                     foreach (DataRow first in dtSmsDeptListTmp.Rows)
                     {
-                        if (taskGroupTags.Contains(first["TaskGroupTag"].ToString()))
+                        string tag = first["TaskGroupTag"].ToString();
+                        if (taskGroupTags.Contains(tag))
                             continue;
-                        taskGroupTags.Add(first["TaskGroupTag"].ToString());
+                        taskGroupTags.Add(tag);
 
                         strDeptIdList = "";
                         foreach (DataRow dr in dtSmsDeptListTmp.Rows)
                         {
-                            if (dr["TaskGroupTag"].ToString() == first["TaskGroupTag"].ToString())
+                            if (dr["TaskGroupTag"].ToString() == tag)
                                 strDeptIdList += dr["ReceiveDeptNo"] + ",";
                         }
                         // Drops the trailing comma, e.g. "D1,D2," becomes "D1,D2".
@@ -98,7 +99,7 @@ namespace SmsBackgroundWorker
                         xmlValueStr.Append("</sendname><sendcontent>");
                         xmlValueStr.Append(SecurityElement.Escape(first["SendContent"].ToString()));
                         xmlValueStr.Append("</sendcontent><taskgrouptag>");
-                        xmlValueStr.Append(SecurityElement.Escape(first["TaskGroupTag"].ToString()));
+                        xmlValueStr.Append(SecurityElement.Escape(tag));
                         xmlValueStr.Append("</taskgrouptag>");
                         xmlValueStr.Append("</smsfordept>");
 
