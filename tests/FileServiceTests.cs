@@ -82,26 +82,27 @@ namespace LyncPlus.Tests
         }
 
         [Fact]
-        public unsafe void ANameWithoutADot_OrAServerThatIsDown_LeavesThePath()
+        public unsafe void ANameWithoutADot_OrAServerThatIsDown_StoresNoPath()
         {
             string dir = TestPaths.NewDir();
             string noDot = Path.Combine(dir, "README"), ok = Path.Combine(dir, "ok.txt");
             File.WriteAllText(noDot, "x");
             File.WriteAllText(ok, "y");
             var svc = new TangramFileService();
+            Assert.NotEqual("", Upload(svc, ok, out _));
+            Assert.Equal("", Upload(svc, noDot, out _));
+            Assert.Null(svc.FilePathAtServer);
             Upload(svc, ok, out _);
-            string path = svc.FilePathAtServer;
-            Upload(svc, noDot, out _);
-            Assert.Equal(path, svc.FilePathAtServer);
-            Upload(svc, Path.Combine(dir, "missing.txt"), out _);
-            Assert.Equal(path, svc.FilePathAtServer);
+            Assert.Equal("", Upload(svc, Path.Combine(dir, "missing.txt"), out _));
+            Assert.Null(svc.FilePathAtServer);
 
+            Upload(svc, ok, out _);
             IntPtr saved = NativeGlobals.g_pTangramCLRProxy->dwTangramFile_SearAddress;
             NativeGlobals.g_pTangramCLRProxy->dwTangramFile_SearAddress = Marshal.StringToHGlobalUni("http://127.0.0.1:9/");
             try
             {
-                Upload(svc, ok, out _);
-                Assert.Equal(path, svc.FilePathAtServer);
+                Assert.Equal("", Upload(svc, ok, out _));
+                Assert.Null(svc.FilePathAtServer);
             }
             finally { NativeGlobals.g_pTangramCLRProxy->dwTangramFile_SearAddress = saved; }
         }

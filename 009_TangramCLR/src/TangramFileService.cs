@@ -303,7 +303,7 @@ namespace TangramCLR
             catch (Exception e)
             {
                 SetErrorMessage(e, "文件传输出错！");
-                // No request goes out without the file's body: Method keeps the earlier path.
+                // No request goes out without the file's body: Method stores null instead.
                 throw;
             }
             finally
@@ -328,8 +328,8 @@ namespace TangramCLR
         private string Method(string filePathAtClient,string userID)
         {
             // Runs on the pool thread: build the request, send the body, then store the response
-            // text as the server path for the current type. Exceptions are caught here, so the
-            // stored path then keeps its earlier value.
+            // text as the server path for the current type. Exceptions are caught here and store
+            // null, as a status other than OK does, so a failed upload is not read as a success.
             HttpWebResponse httpWebResponse;
             string result = null;
             httpWebResponse = null;
@@ -350,6 +350,7 @@ namespace TangramCLR
             catch (WebException localWebException)
             {
                 SetErrorMessage(localWebException, "返回数据出错！");
+                this.FilePathAtServer = result;
                 if (httpWebResponse != null)
                 {
                     httpWebResponse.Close();
@@ -359,6 +360,7 @@ namespace TangramCLR
             catch (Exception ew)
             {
                 SetErrorMessage(ew, "返回数据出错！");
+                this.FilePathAtServer = result;
                 if (httpWebResponse != null)
                 {
                     httpWebResponse.Close();
