@@ -242,7 +242,7 @@ namespace LyncHost
                     for (int i = 0; i < 100 && completed == null; i++) Pump(50);
                     NativeHost.Print("upload finished: FilePathAtServer='" + files.FilePathAtServer + "'");
                     break;
-                case "drawn":      // drawn: a window with the custom-drawn controls of part 007
+                case "drawn":      // drawn: a window with the custom-drawn controls of LyncplusProxy
                     DrawnWindow().Show();
                     Pump(500);
                     NativeHost.Print("drawn controls shown; window DCs still open: " + W32Bridge.OpenDCs);
@@ -303,7 +303,7 @@ namespace LyncHost
                 NativeHost.Print("toolbar " + item.Name + " visible=" + item.Visible + " text=" + item.Text + " tip=" + item.ToolTipText);
         }
 
-        /// The host's organisation tree: departments with the right-click actions of part 004.
+        /// The host's organisation tree: departments with the right-click actions of DeptMessageEdit.
         void AddOrgTree()
         {
             Main.OrgPage.Controls.Add(Main.OrgTree);
