@@ -431,7 +431,7 @@ namespace TangramCLR
 
         #endregion
         #region IDisposable
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool e)
+        protected virtual void Dispose(bool disposing)
         {
         }
         public void Dispose()

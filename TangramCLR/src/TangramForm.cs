@@ -12,17 +12,17 @@ namespace TangramCLR
         private System.ComponentModel.Container components;
 
         /// <summary>
-        /// If InitializeComponent throws, flag stays false and the partly built form is disposed
-        /// before the exception propagates.
+        /// If InitializeComponent throws, the partly built form is disposed before the exception
+        /// propagates.
         /// </summary>
         public TangramForm()
         {
-            bool flag = false;
+            bool initialized = false;
             try{
                 InitializeComponent();
-                flag = true;
+                initialized = true;
             }finally{
-                if(!flag){
+                if(!initialized){
                   base.Dispose(true);
                 }
             }
@@ -31,12 +31,9 @@ namespace TangramCLR
        
         private void DisposeComponents()
         {
-            System.ComponentModel.Container pComponents = this.components;
-
-      
-            if(pComponents != null)
+            if(this.components != null)
             {
-                pComponents.Dispose();
+                this.components.Dispose();
             }
         }
 
@@ -58,9 +55,9 @@ namespace TangramCLR
         /// Components are disposed first; base.Dispose sits in finally so it runs even if that
         /// throws.
         /// </summary>
-        protected override void Dispose(bool flag)
+        protected override void Dispose(bool disposing)
         {
-            if(flag)
+            if(disposing)
             {
                 try
                 {

@@ -36,7 +36,7 @@ namespace TangramCLR
         /// <summary>
         /// IDisposable
         /// </summary>
-        protected void Dispose([MarshalAs(UnmanagedType.U1)] bool e)
+        protected void Dispose(bool disposing)
         {
         }
         public void Dispose()

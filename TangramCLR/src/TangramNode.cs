@@ -52,9 +52,9 @@ namespace TangramCLR
             return attr == null ? "" : attr.Value;
         }
 
-        protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool e)
+        protected virtual unsafe void Dispose(bool disposing)
         {
-            if (e == true)
+            if (disposing)
             {
                 if (this.m_pTangramNode != null)
                 {

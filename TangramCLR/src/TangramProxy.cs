@@ -53,8 +53,7 @@ namespace TangramCLR
                 // The native proxy holds a GCHandle stored as an integer. Pointing its Target at
                 // this instance lets native code reach it. Casting a zero value to GCHandle throws
                 // InvalidOperationException.
-                System.IntPtr nProxy = (System.IntPtr)NativeGlobals.g_pTangramCLRProxy->dwCLRProxy;
-                GCHandle hProxy = (GCHandle)nProxy;
+                GCHandle hProxy = (GCHandle)NativeGlobals.g_pTangramCLRProxy->dwCLRProxy;
                 hProxy.Target = this;
             }
 
@@ -88,10 +87,9 @@ namespace TangramCLR
         //In tangram,Net窗口句柄的显示受Tangram顶层窗口影响。所以这个VisibleChanged不起作用。不过可以做一些处理。
         private void Form_VisibleChanged(object sender, EventArgs e)
         {
-            System.Boolean bTrue = true;
             Form pForm = (Form)sender;
             IntPtr pHandle = pForm.Handle;
-            if (pForm.Visible == bTrue)
+            if (pForm.Visible)
             {
                 // This replaces the whole style, dropping caption and border so the form draws as
                 // a child of the host. The erase repaint is needed because the non-client area
@@ -106,7 +104,6 @@ namespace TangramCLR
         //Form's close command clicked
         private void Form_HandleDestroy(object sender, EventArgs e)
         {
-            System.Boolean bTrue = true;
             Form pForm = (Form)sender;
             // Each owned form is asked to close once; one whose FormClosing cancels stays open.
             if (pForm.OwnedForms.Length > 0)
@@ -129,7 +126,7 @@ namespace TangramCLR
             }
             IntPtr pHandle = pForm.Handle;
             // WS_CHILD is kept in both branches; only WS_VISIBLE follows the form's visibility.
-            if (pForm.Visible == bTrue)
+            if (pForm.Visible)
             {
                 SetWindowLongW(pHandle, GWL_STYLE, WS_CHILD | WS_VISIBLE | WS_CLIPSIBLINGS | WS_CLIPCHILDREN);
         
@@ -181,19 +178,16 @@ namespace TangramCLR
         /// </summary>
         private void OnFormClosing(object sender, FormClosingEventArgs e)
         {
-            System.Boolean bTrue = true;
             // The closing message goes to the form first; a reply of 100 stops there. Any other
             // reply resends it to the native parent. lParam is 1 when the close is already
             // cancelled, else 0. The reply never changes e.Cancel.
-            uint uMsg = WM_TANGRAM_CLR_FORMCLOSING;
             Form pForm = (Form)sender;
             IntPtr pHandle = pForm.Handle;
-            int nCancel = e.Cancel == bTrue ? 1 : 0;
-            if (SendMessageW(pHandle, uMsg, IntPtr.Zero, (IntPtr)nCancel) != 100)
+            int nCancel = e.Cancel ? 1 : 0;
+            if (SendMessageW(pHandle, WM_TANGRAM_CLR_FORMCLOSING, IntPtr.Zero, (IntPtr)nCancel) != 100)
             {
                 pHandle = GetParent(pHandle);
-                nCancel = e.Cancel == bTrue ? 1 : 0;
-                SendMessageW(pHandle, uMsg, IntPtr.Zero, (IntPtr)nCancel);
+                SendMessageW(pHandle, WM_TANGRAM_CLR_FORMCLOSING, IntPtr.Zero, (IntPtr)nCancel);
             }
         }
         /////////////////////////////////////////////////////////////////////////
@@ -239,7 +233,6 @@ namespace TangramCLR
             hTangram = GetParent(hTangram);
             if (IsWindow(hTangram) != 0)
             {
-                hChild = ((Form)sender).Handle;
                 SendMessageW(hTangram, WM_TANGRAM_CLR_WINDOWADDED, IntPtr.Zero, hChild);
             }
         }
@@ -254,19 +247,13 @@ namespace TangramCLR
         //When child window activate event;
         private void ChildForm_Activate(object sender, EventArgs e)
         {
-            Control pCtrl;
-            IntPtr pHandle;
-
             Form pForm = (Form)sender;
-            pCtrl = pForm.ActiveControl;
-            pHandle = pForm.Handle;
-            
-            IntPtr nHandle = pHandle;
+            Control pCtrl = pForm.ActiveControl;
+            IntPtr nHandle = pForm.Handle;
             IntPtr hCtrl = IntPtr.Zero;
             if (pCtrl != null)
             {
-                pHandle = pCtrl.Handle;
-                hCtrl = pHandle;
+                hCtrl = pCtrl.Handle;
             }
                    
             // lParam is the active control's handle, or zero when the form has no active control.
@@ -303,26 +290,17 @@ namespace TangramCLR
             // A transparent back color is replaced with white on this object and on every child
             // the recursion reaches.
             if (pCtrl.BackColor == System.Drawing.Color.Transparent)
-
             {
-                System.Drawing.Color color = System.Drawing.Color.White;
-                pCtrl.BackColor = color;
+                pCtrl.BackColor = System.Drawing.Color.White;
             }
-            int i = 0;
-            // The count check skips the do/while when there are no children.
-            if (0 < Controls.Count)
+            for (int i = 0; i < Controls.Count; i++)
             {
-                do
-                {
-                    Obj_HandleCreated(Controls[i], e);
-                    ++i;
-                }
-                while (i < Controls.Count);
+                Obj_HandleCreated(Controls[i], e);
             }
 
         }
         //IDisposable
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool e)
+        protected virtual void Dispose(bool disposing)
         {
         }
         /// <summary>

@@ -25,7 +25,7 @@ namespace TangramCLR
         /// <summary>
         /// IDisposable
         /// </summary>
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool e)
+        protected virtual void Dispose(bool disposing)
         {
         }
         public void Dispose()

@@ -47,7 +47,7 @@ namespace TangramCLR
             return new NodeCollectionEnumerator(this, Count);
         }
 
-        protected virtual unsafe void Dispose(bool e)
+        protected virtual unsafe void Dispose(bool disposing)
         {
             m_pNodeCollection = null;
         }
