@@ -89,8 +89,7 @@ public class LyncIMUICtrl : UserControl
             int address = Module1.SendMessageW(nPrevParent, 0x4474, 0, 0);
             if (address != 0)
             {
-                IntPtr intptr = (IntPtr)address;
-                return Marshal.PtrToStringUni(intptr);
+                return Marshal.PtrToStringUni((IntPtr)address);
             }
             // A zero reply yields null, not an empty string.
             return null;

@@ -24,23 +24,23 @@ namespace LyncPlus{
 
 
   /// <summary>
-  /// If any step before flag1 is set throws, the finally block disposes the half-built control
+  /// If any step of the constructor throws, the finally block disposes the half-built control
   /// before the exception propagates.
   /// </summary>
   public LyncLocalHistoryCtrl() {
-    bool flag1 = false;
+    bool initialized = false;
     try {
-      this.m_pHostNode = (TangramNode) null;
+      this.m_pHostNode = null;
       this.InitializeComponent();
       this.m_bMainWndCtrl = false;
-      this.m_pLyncplusIMCtrl = (LyncplusConversationCtrl) null;
+      this.m_pLyncplusIMCtrl = null;
       this.m_strSQL = "";
-      this.m_pHostConversation = (Conversation) null;
+      this.m_pHostConversation = null;
       this.m_hWnd = 0;
-      flag1 = true;
+      initialized = true;
     }
     finally {
-      if (!flag1)
+      if (!initialized)
         base.Dispose(true);
       }
     }
@@ -90,9 +90,8 @@ public TangramNode HostNode{
        // ordered by member count and then by names. Any other value reruns the query stored in
        // m_strSQL.
        if (m.Msg == 0x4475){
-             IntPtr nParam = m.WParam;
               // On 64-bit, ToInt32 throws OverflowException if wParam lies outside the int range.
-              int nWParam = nParam.ToInt32();
+              int nWParam = m.WParam.ToInt32();
              if(nWParam == 2012){ // Group Number
                 RefreshData("select * from GroupInfo where membercount>1 order by membercount, Names");
              }else{

@@ -13,14 +13,14 @@ public class LyncMainUICtrl : UserControl
   /// exception propagates.
   /// </summary>
   public LyncMainUICtrl() {
-    bool flag1 = false;
+    bool initialized = false;
     try {
       this.InitializeComponent();
-      this.m_pHostNode = (TangramNode) null;
-      flag1 = true;
+      this.m_pHostNode = null;
+      initialized = true;
     }
     finally {
-      if (!flag1)
+      if (!initialized)
         base.Dispose(true);
       }
     }
@@ -53,16 +53,12 @@ public class LyncMainUICtrl : UserControl
         if (m.Msg == 0x4449){
          OnActivePage();
         }else if(m.Msg== 0x4473){
-            IntPtr pInfo = m.LParam;
-            pRet = (PresenceInfo*)pInfo.ToInt64();
+            pRet = (PresenceInfo*)m.LParam;
             // Codes of 26692 or higher are ignored, so no notification is raised for them.
             if(pRet->nCode < 26692){
-                IntPtr pDisplayName = (IntPtr)pRet->DisplayName;
-                IntPtr pPresenceText = (IntPtr)pRet->PresenceText;
-                IntPtr pNote = (IntPtr)pRet->Note;
                 // Arguments follow the parameter order: code, presence text, display name, then
                 // note.
-                ContactInformationChanged(pRet->nCode,Marshal.PtrToStringUni(pPresenceText),Marshal.PtrToStringUni(pDisplayName),Marshal.PtrToStringUni(pNote));
+                ContactInformationChanged(pRet->nCode,Marshal.PtrToStringUni(pRet->PresenceText),Marshal.PtrToStringUni(pRet->DisplayName),Marshal.PtrToStringUni(pRet->Note));
             }
         }else if(m.Msg == 0x4475){
           // The shared payload is read and then cleared, so a second 0x4475 without new data

@@ -15,17 +15,17 @@ public class LyncPlusOrgCtrl : LyncMainUICtrl
   /// replacing any earlier instance.
   /// </summary>
   public LyncPlusOrgCtrl() {
-    bool flag1 = false;
+    bool initialized = false;
     try {
       this.InitializeComponent();
       this.m_pLyncWorkingDictionary = new Dictionary<string,string>();
       LyncCLRConnector.LyncPlusOrgObj = this;
       m_pLyncActionMenuObjDictionary = new Dictionary<string, string>();
       this.HandleDestroyed+= new System.EventHandler(this.LyncPlusOrgCtrl_HandleDestroyed);
-      flag1 = true;
+      initialized = true;
     }
     finally {
-      if (!flag1)
+      if (!initialized)
         base.Dispose(true);
       }
     }
