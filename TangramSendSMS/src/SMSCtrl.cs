@@ -158,10 +158,9 @@ namespace TangramSendSMS
             }
         }
 
-        private void txtAddTel_TextChanged(object sender, EventArgs e)
+        private void txtSMSContent_TextChanged(object sender, EventArgs e)
         {
-            // This counts the trimmed length of the message box, not the phone box, because it is
-            // wired to txtSMSContent.TextChanged.
+            // Counts the trimmed length of the message.
             lblWordCount.Text = "当前输入字数为 " + txtSMSContent.Text.Trim().Length + " 个字符.";
         }
 
@@ -326,7 +325,7 @@ namespace TangramSendSMS
             this.txtSMSContent.Name = "txtSMSContent";
             this.txtSMSContent.Size = new System.Drawing.Size(207, 90);
             this.txtSMSContent.TabIndex = 21;
-            this.txtSMSContent.TextChanged += new System.EventHandler(this.txtAddTel_TextChanged);
+            this.txtSMSContent.TextChanged += new System.EventHandler(this.txtSMSContent_TextChanged);
             // 
             // txtAddTel
             // 
