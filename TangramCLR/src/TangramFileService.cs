@@ -25,7 +25,7 @@ namespace TangramCLR
 
         ////////////////////////////////////////
         // delegate
-        // This delegate enables asynchronous execution of Method.
+        // This delegate enables asynchronous execution of UpLoad.
         private delegate string UpLoadHandle(string filePathAtClient, string userID);
         
 
@@ -34,10 +34,9 @@ namespace TangramCLR
         {
 
             m_nType = 0;
-            string strComma = "";
-            this.m_strSips = strComma;
-            this.m_strFilePathAtServer = strComma;
-            this.m_strPhotoFilePathAtServer = strComma;
+            this.m_strSips = "";
+            this.m_strFilePathAtServer = "";
+            this.m_strPhotoFilePathAtServer = "";
         }
        
         #region Properties
@@ -138,11 +137,11 @@ namespace TangramCLR
                 if (m_nType == 0)
                 {
                     // Read from the native proxy on every access. A zero pointer gives null.
-                    return Marshal.PtrToStringUni((IntPtr)NativeGlobals.g_pTangramCLRProxy->dwTangramFile_SearAddress);
+                    return Marshal.PtrToStringUni(NativeGlobals.g_pTangramCLRProxy->dwTangramFile_SearAddress);
                 }
                 else
                 {
-                    return Marshal.PtrToStringUni((IntPtr)NativeGlobals.g_pTangramCLRProxy->dwTangramPhoto_ServerAddress);
+                    return Marshal.PtrToStringUni(NativeGlobals.g_pTangramCLRProxy->dwTangramPhoto_ServerAddress);
                 }
             }
         }
@@ -152,11 +151,11 @@ namespace TangramCLR
             {
                 if (m_nType == 0)
                 {
-                    return Marshal.PtrToStringUni((IntPtr)NativeGlobals.g_pTangramCLRProxy->dwTangramFile_UpLoadPage);
+                    return Marshal.PtrToStringUni(NativeGlobals.g_pTangramCLRProxy->dwTangramFile_UpLoadPage);
                 }
                 else
                 {
-                    return Marshal.PtrToStringUni((IntPtr)NativeGlobals.g_pTangramCLRProxy->dwTangramPhoto_UpLoadPage);
+                    return Marshal.PtrToStringUni(NativeGlobals.g_pTangramCLRProxy->dwTangramPhoto_UpLoadPage);
                 }
             }
         }
@@ -174,7 +173,7 @@ namespace TangramCLR
         /// </summary>
         public string UpLoadFile(string filePathAtClient, string userID)
         {
-            UpLoadHandle handle = new UpLoadHandle(Method);
+            UpLoadHandle handle = new UpLoadHandle(UpLoad);
 
             handle.BeginInvoke(filePathAtClient, userID, new AsyncCallback(CallBack), null);
             if (m_nType == 0)
@@ -201,7 +200,7 @@ namespace TangramCLR
         {
             // fileName[1] is the text between the first and second dot. For example, "a.png" gives
             // "image/png" and "a.tar.gz" gives "image/tar". A name without a dot throws
-            // IndexOutOfRangeException, which Method catches.
+            // IndexOutOfRangeException, which UpLoad catches.
             string[] fileName = Path.GetFileName(filePathAtClient).Split(new char[] { '.' });
             string contentType = string.Format("image/{0}",fileName[1]);
             string tempUri;
@@ -210,25 +209,23 @@ namespace TangramCLR
                 // URI is server address + upload page + query with the file name and user ID,
                 // each escaped for the query string.
                 tempUri = string.Format("{0}{1}?UpLoad={2}&ID={3}",
-                    Marshal.PtrToStringUni((IntPtr)NativeGlobals.g_pTangramCLRProxy->dwTangramFile_SearAddress),
-                    Marshal.PtrToStringUni((IntPtr)NativeGlobals.g_pTangramCLRProxy->dwTangramFile_UpLoadPage),
+                    Marshal.PtrToStringUni(NativeGlobals.g_pTangramCLRProxy->dwTangramFile_SearAddress),
+                    Marshal.PtrToStringUni(NativeGlobals.g_pTangramCLRProxy->dwTangramFile_UpLoadPage),
                     Uri.EscapeDataString(Path.GetFileName(filePathAtClient)),
                     Uri.EscapeDataString(userID));
             }
             else
             {
                 tempUri = string.Format("{0}{1}?UpLoad={2}&ID={3}",
-                    Marshal.PtrToStringUni((IntPtr)NativeGlobals.g_pTangramCLRProxy->dwTangramPhoto_ServerAddress),
-                    Marshal.PtrToStringUni((IntPtr)NativeGlobals.g_pTangramCLRProxy->dwTangramPhoto_UpLoadPage),
+                    Marshal.PtrToStringUni(NativeGlobals.g_pTangramCLRProxy->dwTangramPhoto_ServerAddress),
+                    Marshal.PtrToStringUni(NativeGlobals.g_pTangramCLRProxy->dwTangramPhoto_UpLoadPage),
                     Uri.EscapeDataString(Path.GetFileName(filePathAtClient)),
                     Uri.EscapeDataString(userID)); 
             }
-                    
-                string outUri = tempUri;
-            
-            // Kept in a field because ReadFile and Method use the request after this returns, on
+
+            // Kept in a field because ReadFile and UpLoad use the request after this returns, on
             // this same thread.
-            httpWebRequest = (HttpWebRequest)WebRequest.Create(new Uri(outUri));
+            httpWebRequest = (HttpWebRequest)WebRequest.Create(new Uri(tempUri));
             httpWebRequest.ContentType = contentType;
             httpWebRequest.Method = "POST";
             httpWebRequest.Credentials = CredentialCache.DefaultCredentials;
@@ -244,7 +241,7 @@ namespace TangramCLR
         {
             byte[] receiveBuffer;
             receiveBuffer = null;
-            MemoryStream memoryStreamReceivedData = null; ;
+            MemoryStream memoryStreamReceivedData = null;
             Stream responseStream = null;
             int howManyBytesWeRead;
             string resultString = null;
@@ -303,7 +300,7 @@ namespace TangramCLR
             catch (Exception e)
             {
                 SetErrorMessage(e, "文件传输出错！");
-                // No request goes out without the file's body: Method stores null instead.
+                // No request goes out without the file's body: UpLoad stores null instead.
                 throw;
             }
             finally
@@ -325,7 +322,7 @@ namespace TangramCLR
         /// <param name="filePathAtClient"></param>
         /// <param name="userID"></param>
         /// <returns></returns>
-        private string Method(string filePathAtClient,string userID)
+        private string UpLoad(string filePathAtClient,string userID)
         {
             // Runs on the pool thread: build the request, send the body, then store the response
             // text as the server path for the current type. Exceptions are caught here and store
