@@ -34,7 +34,7 @@ namespace LyncplusProxy
     public class ProxyCtrl : LyncCLRConnector
     {
         #region Variable Declaration
-        private static RefreshData b;
+        private static RefreshData refreshData;
 
         public bool _isRun;
         private delegate int GetEmailDelegate();
@@ -209,12 +209,12 @@ namespace LyncplusProxy
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                b += value;
+                refreshData += value;
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                b -= value;
+                refreshData -= value;
             }
         }
 
@@ -224,7 +224,7 @@ namespace LyncplusProxy
         public static void OnRefreshDate()
         {
             // Every subscriber receives the same fixed text. The argument carries no data.
-            if (b != null) { b("invoke from ProxyCtrl"); }
+            if (refreshData != null) { refreshData("invoke from ProxyCtrl"); }
         }
 
 
@@ -349,9 +349,9 @@ namespace LyncplusProxy
             try
             {
                 //获取联系人终结点中的各电话号码
-                var bindieader = ((Microsoft.Lync.Model.Client)Microsoft.Lync.Model.LyncClient.GetClient()).Self.Contact.GetContactInformation(ContactInformationType.ContactEndpoints);
+                var contactEndpoints = Microsoft.Lync.Model.LyncClient.GetClient().Self.Contact.GetContactInformation(ContactInformationType.ContactEndpoints);
                 // GetContactInformation returns an object that is cast to a list of endpoints.
-                var list = (List<object>)(bindieader);
+                var list = (List<object>)contactEndpoints;
 
                 foreach (var item in list)
                 {
@@ -638,7 +638,7 @@ namespace LyncplusProxy
                             new SQLiteParameter("@CreateTime",DateTime.Now)
                         };
 
-                        DBHelper.ExecuteCommand(SQL_Subject, param_Subject); ;
+                        DBHelper.ExecuteCommand(SQL_Subject, param_Subject);
                     }
                     reader.Close();
                 }

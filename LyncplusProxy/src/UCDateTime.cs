@@ -68,10 +68,10 @@ namespace LyncplusProxy
                 //填充外边框 
                 g.DrawRectangle(new Pen(m_MyBorderColor, 2), m_rect);
                 //填充2个下拉小箭头
-                g.DrawLine(new Pen(Color.Black, 1), new Point((int)  (this.Width - 12), ( this.Height / 2 - 2)), new Point((int)  (this.Width - 5), ( this.Height / 2 - 2)));
-                g.DrawLine(new Pen(Color.Black, 1), new Point((int)  (this.Width - 11), ( this.Height / 2 - 1)), new Point((int)  (this.Width - 6), ( this.Height / 2 - 1)));
-                g.DrawLine(new Pen(Color.Black, 1), new Point((int)  (this.Width - 10), ( this.Height / 2)), new Point((int)  (this.Width - 7), ( this.Height / 2)));
-                g.DrawLine(new Pen(Color.Black, 1), new Point((int)  (this.Width - 9),  (this.Height / 2 + 1)), new Point((int)( this.Width - 8),  (this.Height / 2 + 1)));
+                g.DrawLine(new Pen(Color.Black, 1), new Point(this.Width - 12, this.Height / 2 - 2), new Point(this.Width - 5, this.Height / 2 - 2));
+                g.DrawLine(new Pen(Color.Black, 1), new Point(this.Width - 11, this.Height / 2 - 1), new Point(this.Width - 6, this.Height / 2 - 1));
+                g.DrawLine(new Pen(Color.Black, 1), new Point(this.Width - 10, this.Height / 2), new Point(this.Width - 7, this.Height / 2));
+                g.DrawLine(new Pen(Color.Black, 1), new Point(this.Width - 9, this.Height / 2 + 1), new Point(this.Width - 8, this.Height / 2 + 1));
                 g.Dispose();
 
                 // Every DC taken with GetWindowDC has to be released, or each repaint leaks a
