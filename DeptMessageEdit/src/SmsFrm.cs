@@ -63,7 +63,7 @@ namespace DeptMessageEdit
 
         protected override void WndProc(ref Message m)
         {
-            if (m.Msg == 0x4475)
+            if (m.Msg == LyncCLRConnector.WM_LYNCPLUS_ASYNNOTIFY)
             {
                 // the SendSms result: "" when submitted, "Err" when not
                 lblState.Text = LyncCLRConnector.XmlData == "" ? "短信提交完成!" : "短信提交失败!";

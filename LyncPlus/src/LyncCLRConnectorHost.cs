@@ -17,10 +17,10 @@ namespace LyncPlus
     /// </summary>
     public partial class LyncCLRConnector
     {
-        private const uint WM_LYNCPLUS_ASYNNOTIFY = 0x4475;
+        public const uint WM_LYNCPLUS_ASYNNOTIFY = 0x4475;
         private const uint WM_LYNCPLUS_POPUPMENU = 0x4476;
         private const uint WM_LYNCPLUS_ACTIVETABPAGE = 0x4477;
-        private const uint GA_ROOT = 2;
+        internal const uint GA_ROOT = 2;
 
         private static string m_strUserDataPath;
         private static string m_strUser;

@@ -47,7 +47,7 @@ public class LyncIMUICtrl : UserControl
         IntPtr pHtml = Marshal.StringToHGlobalUni(strHtml);
         try
         {
-            Module1.SendMessageW(Module1.GetAncestor((int)Handle, 2), 0x4479, (IntPtr)(r | (g << 8) | (b << 16)), pHtml);
+            Module1.SendMessageW(Module1.GetAncestor((int)Handle, LyncCLRConnector.GA_ROOT), 0x4479, (IntPtr)(r | (g << 8) | (b << 16)), pHtml);
         }
         finally
         {
@@ -57,7 +57,7 @@ public class LyncIMUICtrl : UserControl
 
     protected override void WndProc(ref Message m)
     {
-        if (m.Msg == 0x4475)
+        if (m.Msg == LyncCLRConnector.WM_LYNCPLUS_ASYNNOTIFY)
         {
             // As in LyncMainUICtrl: the shared payload is read once, then cleared.
             AsynNotify(LyncCLRConnector.XmlData);
@@ -114,13 +114,13 @@ public class LyncIMUICtrl : UserControl
 
 
     /// <summary>
-    /// GetAncestor with flag 2 (GA_ROOT) finds the top-level window. PostMessageW returns at once,
+    /// GetAncestor with GA_ROOT finds the top-level window. PostMessageW returns at once,
     /// so the window closes after this method has returned.
     /// </summary>
     public unsafe void CloseConversation()
     {
         int hWnd=(int)Handle;
-        int pPWnd = Module1.GetAncestor(hWnd,2);
+        int pPWnd = Module1.GetAncestor(hWnd,LyncCLRConnector.GA_ROOT);
         Module1.PostMessageW(pPWnd,0x0010 , 0, 0);
     }
 

@@ -89,7 +89,7 @@ public TangramNode HostNode{
        // Message 0x4475 triggers a refresh. wParam 2012 lists groups with more than one member,
        // ordered by member count and then by names. Any other value reruns the query stored in
        // m_strSQL.
-       if (m.Msg == 0x4475){
+       if (m.Msg == LyncCLRConnector.WM_LYNCPLUS_ASYNNOTIFY){
               // On 64-bit, ToInt32 throws OverflowException if wParam lies outside the int range.
               int nWParam = m.WParam.ToInt32();
              if(nWParam == 2012){ // Group Number

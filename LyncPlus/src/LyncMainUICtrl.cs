@@ -60,7 +60,7 @@ public class LyncMainUICtrl : UserControl
                 // note.
                 ContactInformationChanged(pRet->nCode,Marshal.PtrToStringUni(pRet->PresenceText),Marshal.PtrToStringUni(pRet->DisplayName),Marshal.PtrToStringUni(pRet->Note));
             }
-        }else if(m.Msg == 0x4475){
+        }else if(m.Msg == LyncCLRConnector.WM_LYNCPLUS_ASYNNOTIFY){
           // The shared payload is read and then cleared, so a second 0x4475 without new data
           // delivers an empty string.
           AsynNotify(LyncCLRConnector.XmlData);

@@ -10,7 +10,6 @@ using LyncPlus;
 using Microsoft.Lync.Model;
 using TangramCLR;
 using LyncplusProxy;
-using Microsoft.Lync.Model;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
